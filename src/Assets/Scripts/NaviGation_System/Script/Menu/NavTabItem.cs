@@ -1,0 +1,34 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+[RequireComponent(typeof(Toggle))]
+public class NavTabItem : MonoBehaviour {
+    public string view;
+    public bool persistence;
+
+    public NavTabGroup group;
+    Toggle myToggle; 
+
+    private void Awake()
+    {
+        myToggle = GetComponent<Toggle>();
+    }
+
+    void OnSceneChanged(bool boo)
+    {
+        if(boo){
+            group.ShowTab(view, persistence);
+        }
+    }
+
+    private void OnEnable()
+    {
+        myToggle.onValueChanged.AddListener(OnSceneChanged);
+    }
+
+    private void OnDisable()
+    {
+        myToggle.onValueChanged.RemoveListener(OnSceneChanged);
+    }
+
+}
