@@ -76,7 +76,7 @@ public class ProfilePannel : NavPanel
     {
         base.OnPanelExit();
         AvetorRoll(State.Exit);
-        if (Definition.APP_ONLINE_STATE == Definition.ONLINESTATE.DEV)
+        if (Definition.APP_ONLINE_STATE == Definition.AppOnlineState.Review)
         {
             _shop.gameObject.SetActive(false);
         }

@@ -186,7 +186,7 @@ public class RoomCreatePannel : NavPanel
         if (isOn)
         {
 
-            AudioManager.instanse.Play(AudioLean.UI.com_checkbox, 1f);
+            AudioManager.instanse.Play(UI.com_checkbox, 1f);
 
             if (_currentProperty == RoomProperty.O)
             {
@@ -349,17 +349,4 @@ public class RoomCreatePannel : NavPanel
 
         _createBtn.interactable = false;
     }
-}
-
-[Serializable]
-public class GameRoomCellProperty 
-{
-    public string RoomID;
-    public int People;
-    public int PeopleMax;
-    public string Pwd;
-    public ROOMTYPE Type;
-    public RoomProperty Property;
-    public long Timestemp;
-    public int Price;
 }

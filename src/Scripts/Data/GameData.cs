@@ -46,7 +46,7 @@ public class GameData
         };
         if (!_RoundScore[1].ContainsKey(id))
         {
-            AudioManager.instanse.Play(AudioManager.AudioClipName.UI.shake_coin, 1f);
+            AudioManager.instanse.Play(UI.shake_coin, 1f);
             _RoundScore[1].Add(id, playerScore);
         }
         if (!_RoundScore[2].ContainsKey(id))

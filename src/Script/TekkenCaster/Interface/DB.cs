@@ -3,7 +3,7 @@ using System.IO;
 using System.Security.Cryptography;
 using System.Text;
 using UnityEngine;
-using FontLanguage;
+using static FontLanguage;
 
 public class DB : MonoBehaviour
 {
@@ -26,7 +26,7 @@ public class DB : MonoBehaviour
     public static FL GetFL()
     {
         LanguageLean.Language el_temp = (LanguageLean.Language)Enum.Parse(typeof(LanguageLean.Language), Lean.Localization.LeanLocalization.CurrentLanguage);
-        FL temp = (_fl as FontLanguage.FontLanguage).fLDictionary[el_temp];
+        FL temp = (_fl as FontLanguage).fLDictionary[el_temp];
         return temp;
     }
 
@@ -49,7 +49,7 @@ public class DB : MonoBehaviour
 
     void InitDB()
     {
-        _bytes = Encoding.ASCII.GetBytes("lanvidex" + SystemInfo.deviceUniqueIdentifier.Substring(0, 4));
+        _bytes = Encoding.ASCII.GetBytes(("lanvidex" + SystemInfo.deviceUniqueIdentifier.Substring(0, 4)).Substring(0, 8));
         _fl = fl;
         #region Testing Part
         _db = db;

@@ -24,37 +24,37 @@ public static class Definition
 
     public const string ForumURL = "http://forum.example/user/app-user/login?id={0}&token={1}";
 
-    private const string APIOfficial = "https://api.example/api/";
+    private static readonly string APIOfficial = System.Environment.GetEnvironmentVariable("API_URL") ?? "https://api.example/api/";
     private const string APIDemo = "http://api-demo.example/api/";
 
-    private const string APIUrl = APIOfficial;
+    private static readonly string APIUrl = APIOfficial;
 
-    private const string CoinTransfer = APIUrl + "coin/transfer";
-    private const string CoinDailyBonus = APIUrl + "coin/dailyBonus";
+    private static readonly string CoinTransfer = APIUrl + "coin/transfer";
+    private static readonly string CoinDailyBonus = APIUrl + "coin/dailyBonus";
 
-    private const string MallList = APIUrl + "mall/list";
-    private const string MallInfo = APIUrl + "mall/info";
-    private const string MallBuy = APIUrl + "mall/buy";
+    private static readonly string MallList = APIUrl + "mall/list";
+    private static readonly string MallInfo = APIUrl + "mall/info";
+    private static readonly string MallBuy = APIUrl + "mall/buy";
 
-    private const string RoomCategory = APIUrl + "room/category";
-    private const string RoomTrainingFinished = APIUrl + "room/trainingFinished";
-    private const string RoomGetTrainingCount = APIUrl + "room/getTrainingCount";
+    private static readonly string RoomCategory = APIUrl + "room/category";
+    private static readonly string RoomTrainingFinished = APIUrl + "room/trainingFinished";
+    private static readonly string RoomGetTrainingCount = APIUrl + "room/getTrainingCount";
 
-    private const string SystemAppOnline = APIUrl + "system/appOnline";
+    private static readonly string SystemAppOnline = APIUrl + "system/appOnline";
 
-    private const string UserLogin = APIUrl + "user/login";
-    private const string UserSign = APIUrl + "user/sign";
-    private const string UserChangePw = APIUrl + "user/changePw";
-    private const string UserInfo = APIUrl + "user/info";
-    private const string UserLogout = APIUrl + "user/logout";
+    private static readonly string UserLogin = APIUrl + "user/login";
+    private static readonly string UserSign = APIUrl + "user/sign";
+    private static readonly string UserChangePw = APIUrl + "user/changePw";
+    private static readonly string UserInfo = APIUrl + "user/info";
+    private static readonly string UserLogout = APIUrl + "user/logout";
 
-    private const string WopayOrderSetUp = APIUrl + "wopay/order";
-    private const string WopayOrderGet = APIUrl + "wopay/order";
-    private const string WopayOrderCancel = APIUrl + "wopay/order";
-    private const string WopayAccountGet = APIUrl + "wopay/account";
-    private const string WopayAccountSetUp = APIUrl + "wopay/account";
-    private const string WopayTransfersApply = APIUrl + "wopay/transfers";
-    private const string WopayTransfers = APIUrl + "wopay/transfers";
+    private static readonly string WopayOrderSetUp = APIUrl + "wopay/order";
+    private static readonly string WopayOrderGet = APIUrl + "wopay/order";
+    private static readonly string WopayOrderCancel = APIUrl + "wopay/order";
+    private static readonly string WopayAccountGet = APIUrl + "wopay/account";
+    private static readonly string WopayAccountSetUp = APIUrl + "wopay/account";
+    private static readonly string WopayTransfersApply = APIUrl + "wopay/transfers";
+    private static readonly string WopayTransfers = APIUrl + "wopay/transfers";
 
     public static API SYSTEM_APP_ONLINE_API = new API
     {
@@ -305,10 +305,10 @@ public static class Definition
         }
     };
 
-    private const string SocketOfficial = "ws://game-server.example:8080/";
+    private static readonly string SocketOfficial = System.Environment.GetEnvironmentVariable("SOCKET_URL") ?? "ws://game-server.example:8080/";
     private const string SocketDemo = "ws://game-server-demo.example:8888/";
 
-    public const string SocketURL = SocketOfficial;
+    public static readonly string SocketURL = SocketOfficial;
 
     public static void CallAPI(API aPI, string[] paramValue,System.Action<APICallBack> action)
     {

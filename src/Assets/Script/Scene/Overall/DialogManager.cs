@@ -1,5 +1,6 @@
 using System.Collections;
 using DG.Tweening;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -382,6 +383,23 @@ public class DialogManager : MonoBehaviour
                 break;
             case APIStatus.Fail:
                 instance.ShowDialog(LanguageLean.Dialog.Common.com_tech_fail, LanguageLean.Button.Common.com_confirm);
+                break;
+        }
+    }
+
+    void GetAmountAPI()
+    {
+        APIManager.Call_PROFILE_API(GetAmountAPIToDo);
+    }
+
+    void GetAmountAPIToDo(APICallBack www)
+    {
+        switch (www.Status)
+        {
+            case APIStatus.Success:
+                JObject user = NewTonJsonUtil.TryValue<JObject>(www.Data, "user");
+                JObject userInfo = NewTonJsonUtil.TryValue<JObject>(user, "user_info");
+                DB.GetData().Wallet.Coin = NewTonJsonUtil.TryValue<float>(userInfo, "coin");
                 break;
         }
     }

@@ -103,7 +103,7 @@ public class GameListPannel : NavPanel
 
     public override void OnPanelEnter(object inputData = null)
     {
-        if (GameManager.instance.CurrentState == GameManager.State.InRoom)
+        if (GameManager.instance.CurrentState == GameManager.State.Wait)
         {
             OpenPanel(nameof(GameRoomPannel));
             return;

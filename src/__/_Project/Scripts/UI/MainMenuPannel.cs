@@ -61,7 +61,7 @@ public class MainMenuPannel : NavPanel
             return;
         }
 
-        if (Definition.APP_ONLINE_STATE == Definition.AppOnlineState.TestNewVersion)
+        if (Definition.APP_ONLINE_STATE == Definition.AppOnlineState.Update)
         {
 
             DialogManager.instance.ShowDialog(LanguageLean.Dialog.Common.com_update_request, LanguageLean.Button.Common.com_confirm);
@@ -76,7 +76,7 @@ public class MainMenuPannel : NavPanel
             return;
         }
 
-        if (GameManager.instance.CurrentState == GameManager.State.Start || GameManager.instance.CurrentState == GameManager.State.Lobby)
+        if (GameManager.instance.CurrentState == GameManager.State.Wait || GameManager.instance.CurrentState == GameManager.State.Lobby)
         {
             navController.OpenPanel("GameListPannel");
         }

@@ -16,3 +16,15 @@ public class DeviceConfig
     [ReadOnly] // 安全偏移高度
     public float bottomOffsetHeight;
 }
+
+public class NavGlobalSettings : ScriptableObject
+{
+    public enum DeviceType
+    {
+        Android,
+        Ios
+    }
+
+    public Vector2 BaseResolution = new Vector2(1080, 1920);
+    public DeviceConfig ActiveConfig = new DeviceConfig();
+}

@@ -1,0 +1,10 @@
+public enum APIStatus
+{
+    Success,
+    Fail,
+    LoginFail,
+    TechError,
+    TokenUpdate,
+    Abnormal,
+    TimeOut
+}

@@ -1,0 +1,6 @@
+public enum Method
+{
+    GET,
+    POST,
+    PUT
+}

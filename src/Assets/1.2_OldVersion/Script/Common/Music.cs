@@ -1,0 +1,6 @@
+public enum Music
+{
+    mainmenu,
+    in_room_waiting,
+    in_game
+}

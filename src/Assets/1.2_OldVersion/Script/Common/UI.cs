@@ -1,0 +1,19 @@
+public enum UI
+{
+    com_checkbox,
+    com_confirm,
+    com_back,
+    dialog_popout,
+    joinroom,
+    ready,
+    unready,
+    room_start,
+    room_created,
+    counting_down,
+    counting_score,
+    score_count,
+    win_coin,
+    fin_sound_win,
+    fin_sound_lose,
+    shake_coin
+}

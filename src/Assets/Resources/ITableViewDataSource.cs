@@ -1,0 +1,4 @@
+public interface ITableViewDataSource
+{
+    int GetNumberOfRows();
+}

@@ -1,0 +1,5 @@
+public enum Device
+{
+    Android,
+    Ios
+}

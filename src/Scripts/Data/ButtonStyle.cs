@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class ButtonStyle
+{
+    public ButtonStyleManager.Goal goal;
+    public Color color = Color.white;
+}

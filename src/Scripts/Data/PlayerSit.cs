@@ -1,0 +1,8 @@
+public enum PlayerSit
+{
+    PlayerA,
+    PlayerB,
+    PlayerC,
+    PlayerD,
+    PlayerE
+}

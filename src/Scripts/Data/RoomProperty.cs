@@ -1,0 +1,5 @@
+public enum RoomProperty
+{
+    O,
+    P
+}
