@@ -68,8 +68,10 @@ static class Build
     {
         var go = Ui(name, parent);
         go.AddComponent<Image>();
-        Text(go.transform, "Placeholder", placeholder);
-        return go.AddComponent<InputField>();
+        var f = go.AddComponent<InputField>();
+        f.textComponent = Text(go.transform, "Text");
+        f.placeholder = Text(go.transform, "Placeholder", placeholder);
+        return f;
     }
 
     public static Toggle Toggle(Transform parent, string name, string label = "", ToggleGroup group = null, bool isOn = false)

@@ -249,7 +249,9 @@ static class LoginScene
 
         // The loading overlay: shown while a request or a scene load runs.
         var loading = Parts.Ui("Loading", root.transform, false);
-        loading.AddComponent<Image>().color = new Color(0, 0, 0, 0.5f);
+        var shade = loading.AddComponent<Image>();
+        shade.sprite = Sprite("loading_shade");
+        shade.color = new Color(0, 0, 0, 0.5f);
         var dots = new List<Image>();
         for (int i = 1; i <= 8; i++)
         {

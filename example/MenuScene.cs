@@ -59,7 +59,7 @@ static class MenuScene
         var go = Parts.Ui("MainMenuPannel", canvas);
         Parts.Image(go.transform, "Background");
         var content = Content(go.transform, false);
-        Parts.Text(content, "Title", "Soccer Kick");
+        Label(content, "Title", "Soccer Kick", LanguageLean.System.Login.logo);
 
         var buttons = Parts.Ui("Buttons", content);
         buttons.AddComponent<VerticalLayoutGroup>().spacing = 40;
@@ -68,10 +68,10 @@ static class MenuScene
             "_defaultSpacing", 40f,
             "_top", 400f);
 
-        var practice = Button(buttons.transform, "PracticeBtn", "Practice", Btn(LanguageLean.Page.Menu, b => b.menu = LanguageLean.Button.Menu.menu_01btn));
-        var lobby = Button(buttons.transform, "GameListBtn", "Lobby", Btn(LanguageLean.Page.Menu, b => b.menu = LanguageLean.Button.Menu.menu_02btn));
-        var profile = Button(buttons.transform, "ProfileBtn", "Profile", Btn(LanguageLean.Page.Menu, b => b.menu = LanguageLean.Button.Menu.menu_03btn));
-        var forum = Button(buttons.transform, "ForumBtn", "Forum", Btn(LanguageLean.Page.Menu, b => b.menu = LanguageLean.Button.Menu.menu_04btn));
+        var practice = Button(buttons.transform, "PracticeBtn", "Practice", LanguageLean.Button.Menu.menu_01btn);
+        var lobby = Button(buttons.transform, "GameListBtn", "Lobby", LanguageLean.Button.Menu.menu_02btn);
+        var profile = Button(buttons.transform, "ProfileBtn", "Profile", LanguageLean.Button.Menu.menu_03btn);
+        var forum = Button(buttons.transform, "ForumBtn", "Forum", LanguageLean.Button.Menu.menu_04btn);
 
         var panel = go.AddComponent<MainMenuPannel>();
         panel.practiceBtn = practice;
@@ -97,11 +97,12 @@ static class MenuScene
     {
         var go = Parts.Ui("GameListPannel", pool);
         Parts.Image(go.transform, "Background");
-        var navBar = Bar(go.transform, "Lobby", Sys(LanguageLean.Page.GameList, s => s.gameList = LanguageLean.System.GameList.gamelist_title));
+        var navBar = Bar(go.transform, "Rooms", LanguageLean.System.GameList.gamelist_title, LanguageLean.Button.GameList.gamelist_backbtn);
         var content = Content(go.transform, true);
 
         // The bet category: L, M or H, one on at a time (GameListPannel writes the bets on the labels).
         var types = Parts.Ui("RoomTypes", content);
+        Label(types.transform, "Title", "Bet", LanguageLean.System.GameList.gamelist_roomtype);
         var typeGroup = types.AddComponent<ToggleGroup>();
         var toggleL = Parts.Toggle(types.transform, "ToggleL", "L", typeGroup, true);
         var toggleM = Parts.Toggle(types.transform, "ToggleM", "M", typeGroup);
@@ -109,7 +110,7 @@ static class MenuScene
 
         // Search by room number, with a button that clears the input beside it.
         var search = Parts.Ui("Search", content);
-        var searchInput = Input(search.transform, "SearchInput", "Room number", InputField.ContentType.Standard);
+        var searchInput = Input(search.transform, "SearchInput", "Room number", InputField.ContentType.Standard, LanguageLean.System.GameList.gamelist_search);
         var clear = Parts.Button(search.transform, "ClearBtn", "X");
         clear.gameObject.AddComponent<InputFiledClear>();
 
@@ -129,9 +130,9 @@ static class MenuScene
 
         var loading = Loading(content);
 
-        var random = Button(content, "RandomBtn", "Random Join", Btn(LanguageLean.Page.GameList, b => b.gameList = LanguageLean.Button.GameList.gamelist_randombtn));
+        var random = Button(content, "RandomBtn", "Random Join", LanguageLean.Button.GameList.gamelist_randombtn);
         random.gameObject.SetActive(false);
-        var create = Button(content, "CreateRoomBtn", "New Room", Btn(LanguageLean.Page.GameList, b => b.gameList = LanguageLean.Button.GameList.gamelist_newroombtn));
+        var create = Button(content, "CreateRoomBtn", "New Room", LanguageLean.Button.GameList.gamelist_newroombtn);
 
         var controller = Parts.Add<GameListScrollController>(list,
             "_content", listContent.transform,
@@ -145,10 +146,10 @@ static class MenuScene
         Parts.Image(pwdDialog.transform, "Mask");
         var box = Parts.Ui("Box", pwdDialog.transform);
         box.AddComponent<Image>();
-        Label(box.transform, "Title", "Password", Sys(LanguageLean.Page.GameList, s => s.gameList = LanguageLean.System.GameList.gamelist_pwd));
-        var pwdInput = Input(box.transform, "PwdInput", "Password", InputField.ContentType.Password);
-        var pwdConfirm = Button(box.transform, "ConfirmBtn", "Join", Btn(LanguageLean.Page.GameList, b => b.gameList = LanguageLean.Button.GameList.gamelist_joinbtn));
-        var pwdClose = Button(box.transform, "CloseBtn", "Cancel", Btn(LanguageLean.Page.GameList, b => b.gameList = LanguageLean.Button.GameList.cancel_btn));
+        Label(box.transform, "Title", "Private Room", LanguageLean.System.GameList.gamelist_privacy);
+        var pwdInput = Input(box.transform, "PwdInput", "Password", InputField.ContentType.Password, LanguageLean.System.GameList.gamelist_pwd);
+        var pwdConfirm = Button(box.transform, "ConfirmBtn", "Join", LanguageLean.Button.GameList.gamelist_joinbtn);
+        var pwdClose = Button(box.transform, "CloseBtn", "Cancel", LanguageLean.Button.GameList.cancel_btn);
 
         Parts.Add<GameListPannel>(go,
             "navBar", navBar,
@@ -210,7 +211,7 @@ static class MenuScene
     {
         var go = Parts.Ui("RoomCreatePannel", pool);
         Parts.Image(go.transform, "Background");
-        var navBar = Bar(go.transform, "New Room", Sys(LanguageLean.Page.GameCreate, s => s.gameCreate = LanguageLean.System.GameCreate.gamecreate_title));
+        var navBar = Bar(go.transform, "New Room", LanguageLean.System.GameCreate.gamecreate_title);
         var content = Content(go.transform, true);
 
         var form = Parts.Ui("Form", content);
@@ -222,22 +223,22 @@ static class MenuScene
 
         // Public or private room.
         var properties = Parts.Ui("Property", form.transform);
-        Label(properties.transform, "Title", "Room", Sys(LanguageLean.Page.GameCreate, s => s.gameCreate = LanguageLean.System.GameCreate.gamecreate_category));
+        Label(properties.transform, "Title", "Room", LanguageLean.System.GameCreate.gamecreate_category);
         var propertyGroup = properties.AddComponent<ToggleGroup>();
         var publicToggle = Parts.Toggle(properties.transform, "PublicToggle", "Public", propertyGroup, true);
-        Say(publicToggle.GetComponentInChildren<Text>(true), "Public", Btn(LanguageLean.Page.GameCreate, b => b.gameCreate = LanguageLean.Button.GameCreate.gamecreate_publicbtn));
+        Say(publicToggle.GetComponentInChildren<Text>(true), "Public", LanguageLean.Button.GameCreate.gamecreate_publicbtn);
         var privacyToggle = Parts.Toggle(properties.transform, "PrivacyToggle", "Private", propertyGroup);
-        Say(privacyToggle.GetComponentInChildren<Text>(true), "Private", Btn(LanguageLean.Page.GameCreate, b => b.gameCreate = LanguageLean.Button.GameCreate.gamecreate_privacybtn));
+        Say(privacyToggle.GetComponentInChildren<Text>(true), "Private", LanguageLean.Button.GameCreate.gamecreate_privacybtn);
 
         // The bet: a category for a public room (the toggles' group), a custom amount for a private one.
         var bet = Parts.Ui("Bet", form.transform);
-        Label(bet.transform, "Title", "Bet", Sys(LanguageLean.Page.GameCreate, s => s.gameCreate = LanguageLean.System.GameCreate.gamecreate_bet));
+        Label(bet.transform, "Title", "Bet", LanguageLean.System.GameCreate.gamecreate_bet);
         var bets = Parts.Ui("BetToggles", bet.transform);
         var betGroup = bets.AddComponent<ToggleGroup>();
         var low = Parts.Toggle(bets.transform, "BetL", "L", betGroup, true);
         var medium = Parts.Toggle(bets.transform, "BetM", "M", betGroup);
         var high = Parts.Toggle(bets.transform, "BetH", "H", betGroup);
-        var betInput = Input(bet.transform, "BetInput", "", InputField.ContentType.IntegerNumber);
+        var betInput = Input(bet.transform, "BetInput", "", InputField.ContentType.IntegerNumber, null);
         betInput.gameObject.SetActive(false);
 
         // The password, shown only for a private room.
@@ -246,10 +247,10 @@ static class MenuScene
         privacyGroup.alpha = 0;
         privacyGroup.interactable = false;
         privacyGroup.blocksRaycasts = false;
-        Label(privacy.transform, "Title", "Password", Sys(LanguageLean.Page.GameCreate, s => s.gameCreate = LanguageLean.System.GameCreate.gamecreate_password));
-        var pwdInput = Input(privacy.transform, "PwdInput", "4+ characters", InputField.ContentType.Password);
+        Label(privacy.transform, "Title", "Password (4 or more characters)", LanguageLean.System.GameCreate.gamecreate_password);
+        var pwdInput = Input(privacy.transform, "PwdInput", "", InputField.ContentType.Password, null);
 
-        var createBtn = Button(content, "CreateBtn", "Create", Btn(LanguageLean.Page.GameCreate, b => b.gameCreate = LanguageLean.Button.GameCreate.gamecreate_confirmbtn));
+        var createBtn = Button(content, "CreateBtn", "Create", LanguageLean.Button.GameCreate.gamecreate_confirmbtn);
 
         Parts.Add<RoomCreatePannel>(go,
             "navBar", navBar,
@@ -305,9 +306,9 @@ static class MenuScene
         }
 
         var buttons = Parts.Ui("Buttons", content);
-        var startBtn = Button(buttons.transform, "StartBtn", "Start", Btn(LanguageLean.Page.GameRoom, b => b.gameRoom = LanguageLean.Button.GameRoom.gameroom_gamestartbtn));
+        var startBtn = Button(buttons.transform, "StartBtn", "Start", LanguageLean.Button.GameRoom.gameroom_gamestartbtn);
         startBtn.gameObject.AddComponent<ButtonStyleController>();
-        var readyBtn = Button(buttons.transform, "ReadyBtn", "Ready", Btn(LanguageLean.Page.GameRoom, b => b.gameRoom = LanguageLean.Button.GameRoom.gameroom_readybtn));
+        var readyBtn = Button(buttons.transform, "ReadyBtn", "Ready", LanguageLean.Button.GameRoom.gameroom_readybtn);
         readyBtn.gameObject.AddComponent<ButtonStyleController>();
 
         Parts.Add<GameRoomPannel>(go,
@@ -329,7 +330,7 @@ static class MenuScene
     {
         var go = Parts.Ui("ProfilePannel", pool);
         Parts.Image(go.transform, "Background");
-        var navBar = Bar(go.transform, "Profile", Sys(LanguageLean.Page.Profile, s => s.profile = LanguageLean.System.Profile.profile_title));
+        var navBar = Bar(go.transform, "Profile", LanguageLean.System.Profile.profile_title);
         var content = Content(go.transform, true);
 
         // The player's model (the avatar root's child 0), turned by dragging it.
@@ -347,14 +348,14 @@ static class MenuScene
             "_defaultContentHeight", 1920f,
             "_defaultSpacing", 20f,
             "_top", 900f);
-        var id = Row(info.transform, "ID", "ID", null);
-        var referer = Row(info.transform, "Referer", "Referer", Sys(LanguageLean.Page.Profile, s => s.profile = LanguageLean.System.Profile.profile_referer));
+        var id = Row(info.transform, "ID", "ID", LanguageLean.System.Login.id_input);
+        var referer = Row(info.transform, "Referer", "Referer", LanguageLean.System.Profile.profile_referer);
         var level = Row(info.transform, "Level", "Level", null);
-        var groupPeople = Row(info.transform, "GroupPeople", "Group people", Sys(LanguageLean.Page.Profile, s => s.profile = LanguageLean.System.Profile.profile_refereree));
-        var groupBet = Row(info.transform, "GroupBet", "Group bet", Sys(LanguageLean.Page.Profile, s => s.profile = LanguageLean.System.Profile.profile_refereramount));
+        var groupPeople = Row(info.transform, "GroupPeople", "Group people", LanguageLean.System.Profile.profile_refereree);
+        var groupBet = Row(info.transform, "GroupBet", "Group bet", LanguageLean.System.Profile.profile_refereramount);
 
-        var detail = Button(content, "DetailBtn", "Details", Btn(LanguageLean.Page.Profile, b => b.profile = LanguageLean.Button.Profile.profile_details));
-        var shop = Button(content, "ShopBtn", "Shop", Btn(LanguageLean.Page.Profile, b => b.profile = LanguageLean.Button.Profile.profile_shopbtn));
+        var detail = Button(content, "DetailBtn", "Details", LanguageLean.Button.Profile.profile_details);
+        var shop = Button(content, "ShopBtn", "Shop", LanguageLean.Button.Profile.profile_shopbtn);
 
         var controller = LevelDetail(go.transform);
 
@@ -372,7 +373,7 @@ static class MenuScene
     }
 
     // A row of the profile: its label and the Text the panel fills.
-    static Text Row(Transform parent, string name, string label, LanguageLean phrase)
+    static Text Row(Transform parent, string name, string label, Enum phrase)
     {
         var row = Parts.Ui(name, parent);
         Label(row.transform, "Label", label, phrase);
@@ -387,15 +388,15 @@ static class MenuScene
         Parts.Image(dialog.transform, "Mask");
         var box = Parts.Ui("Box", dialog.transform);
         box.AddComponent<Image>();
-        Label(box.transform, "Title", "Details", Sys(LanguageLean.Page.Profile, s => s.profile = LanguageLean.System.Profile.profile_detail_title));
+        Label(box.transform, "Title", "Details", LanguageLean.System.Profile.profile_detail_title);
         Parts.Text(box.transform, "TotalBetLabel", "Total");
         var totalBet = Parts.Text(box.transform, "TotalBet");
 
         var table = Parts.Ui("Levels", box.transform);
         table.AddComponent<VerticalLayoutGroup>();
         var header = Parts.Ui("Header", table.transform);
-        Label(header.transform, "People", "People", Sys(LanguageLean.Page.Profile, s => s.profile = LanguageLean.System.Profile.profile_detail_people));
-        Label(header.transform, "Bet", "Bonus", Sys(LanguageLean.Page.Profile, s => s.profile = LanguageLean.System.Profile.profile_detail_amount));
+        Label(header.transform, "People", "People", LanguageLean.System.Profile.profile_detail_people);
+        Label(header.transform, "Bet", "Bonus", LanguageLean.System.Profile.profile_detail_amount);
         var peopleDic = new DetailLevelController.DetailLevelCellDic();
         var betDic = new DetailLevelController.DetailLevelCellDic();
         foreach (Level level in Enum.GetValues(typeof(Level)))
@@ -404,7 +405,7 @@ static class MenuScene
             peopleDic.Add(level, LevelCell(row.transform, "People", level));
             betDic.Add(level, LevelCell(row.transform, "Bet", level));
         }
-        var confirm = Button(box.transform, "ConfirmBtn", "OK", Btn(LanguageLean.Page.Common, b => b.common = LanguageLean.Button.Common.com_confirm));
+        var confirm = Button(box.transform, "ConfirmBtn", "OK", LanguageLean.Button.Common.com_confirm);
 
         return Parts.Add<DetailLevelController>(go,
             "_dialog", dialog,
@@ -427,13 +428,13 @@ static class MenuScene
     // ---- shared parts of the panels ----
 
     // The top bar of a panel: its title and back button.
-    static NavBar Bar(Transform panel, string title, LanguageLean titlePhrase)
+    static NavBar Bar(Transform panel, string title, Enum titlePhrase, Enum backPhrase = null)
     {
         var go = Parts.Ui("NavBar", panel);
         go.AddComponent<Image>();
         Parts.Add<NavBarScaler>(go, "position", NavBarScaler.Position.Top);
         Label(go.transform, "Title", title, titlePhrase);
-        var back = Button(go.transform, "BackBtn", "Back", Btn(LanguageLean.Page.Common, b => b.common = LanguageLean.Button.Common.com_back));
+        var back = Button(go.transform, "BackBtn", "Back", backPhrase ?? LanguageLean.Button.Common.com_back);
         return Parts.Add<NavBar>(go, "backButton", back);
     }
 
@@ -448,54 +449,54 @@ static class MenuScene
     }
 
     // An input field whose "Text" child shows what is typed and whose "Placeholder" shows while it is empty.
-    static InputField Input(Transform parent, string name, string placeholder, InputField.ContentType contentType)
+    static InputField Input(Transform parent, string name, string placeholder, InputField.ContentType contentType, Enum placeholderPhrase)
     {
         var input = Parts.Input(parent, name, placeholder);
         input.contentType = contentType;
-        input.placeholder = input.transform.Find("Placeholder").GetComponent<Text>();
+        var hint = input.transform.Find("Placeholder").GetComponent<Text>();
+        Say(hint, placeholder, placeholderPhrase);
+        input.placeholder = hint;
         input.textComponent = Parts.Text(input.transform, "Text");
         return input;
     }
 
     // A button whose label is a phrase (TextController), with its default text.
-    static Button Button(Transform parent, string name, string label, LanguageLean phrase)
+    static Button Button(Transform parent, string name, string label, Enum phrase)
     {
         var button = Parts.Button(parent, name, label);
         Say(button.transform.Find("Text").GetComponent<Text>(), label, phrase);
         return button;
     }
 
-    static Text Label(Transform parent, string name, string label, LanguageLean phrase)
+    static Text Label(Transform parent, string name, string label, Enum phrase)
     {
         var text = Parts.Text(parent, name, label);
         Say(text, label, phrase);
         return text;
     }
 
-    // A TextController on a fixed label: the phrase in the current language, else the default text.
-    static void Say(Text text, string defaultText, LanguageLean phrase)
+    // A TextController on a fixed label, its LanguageLean selection set as the inspector sets it: the kind
+    // (System, Button or Dialog) and the page are the names of the phrase enum's declaring class and of the enum.
+    // It shows the phrase in the current language, else the default text.
+    static void Say(Text text, string defaultText, Enum phrase)
     {
         if (phrase == null)
             return;
+        Type enumType = phrase.GetType();
+        var kind = (LanguageLean.Type)Enum.Parse(typeof(LanguageLean.Type), enumType.DeclaringType.Name);
+        var page = (LanguageLean.Page)Enum.Parse(typeof(LanguageLean.Page), enumType.Name);
+        var lean = new LanguageLean { currentType = kind, currentPage = page };
+        object part = kind == LanguageLean.Type.System ? lean.system : kind == LanguageLean.Type.Button ? (object)lean.button : lean.dialog;
+        foreach (FieldInfo field in part.GetType().GetFields())
+        {
+            if (field.FieldType == enumType)
+                field.SetValue(part, phrase);
+            else if (field.Name == "page")
+                field.SetValue(part, page);
+        }
         Parts.Add<TextController>(text.gameObject,
-            "languageLean", phrase,
+            "languageLean", lean,
             "_defaultText", defaultText);
-    }
-
-    static LanguageLean Btn(LanguageLean.Page page, Action<LanguageLean.Button> choose)
-    {
-        var lean = new LanguageLean { currentType = LanguageLean.Type.Button, currentPage = page };
-        lean.button.page = page;
-        choose(lean.button);
-        return lean;
-    }
-
-    static LanguageLean Sys(LanguageLean.Page page, Action<LanguageLean.System> choose)
-    {
-        var lean = new LanguageLean { currentType = LanguageLean.Type.System, currentPage = page };
-        lean.system.page = page;
-        choose(lean.system);
-        return lean;
     }
 
     // A blank 3D model: a mesh with its renderer.
