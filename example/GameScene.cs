@@ -66,6 +66,7 @@ static class GameScene
 
         CoinGroups();
         EffectPoolObject();
+        Parts.Add<ZzProbe>(Parts.Go("Probe"), "ball", ball.GetComponent<Rigidbody>());
 
         var followCamera = Parts.Go("FollowCamera");
         followCamera.transform.position = ball.transform.position + new Vector3(0f, 40f, -120f);
@@ -223,29 +224,29 @@ static class GameScene
     static void CoinGroups()
     {
         var control = Parts.Go("CoinGroupControl");
-        // Each group: two rows of coins across the field where a ball lands and rolls, and an arc in the air.
-        float[] rowX = { -FieldWidth * 0.4f, -FieldWidth * 0.2f, 0f, FieldWidth * 0.2f, FieldWidth * 0.4f };
+        // Each group: two rows of coins across the whole field where a ball lands and rolls, and an arc in the air.
+        const int perRow = 10;
+        float spacing = FieldWidth / perRow;
         var groups = new List<GameObject>();
         for (int g = 0; g < 5; g++)
         {
             var group = Parts.Go("CoinGroup" + (g + 1), control.transform, false);
             Parts.Add<CoinGroup>(group);
             var places = new List<Vector3>();
-            float shift = (g - 2) * FieldWidth * 0.05f;
-            foreach (float z in new[] { 0.25f + 0.05f * g, 0.65f + 0.05f * g })
+            foreach (float z in new[] { 0.2f + 0.08f * g, 0.6f + 0.08f * g })
             {
-                foreach (float x in rowX)
-                    places.Add(new Vector3(x + shift, 2f, ChunkLength * z));
+                for (int c = 0; c < perRow; c++)
+                    places.Add(new Vector3(-FieldWidth / 2f + spacing * (c + 0.5f), 2f, ChunkLength * z));
             }
             for (int c = 0; c < 3; c++)
-                places.Add(new Vector3(-shift * 4f, 300f - 120f * c, ChunkLength * (0.35f + 0.1f * c)));
+                places.Add(new Vector3((g - 2) * spacing * 2f, 300f - 120f * c, ChunkLength * (0.3f + 0.1f * c)));
             for (int c = 0; c < places.Count; c++)
             {
                 var trigger = Parts.Go("CoinTrigger" + (c + 1), group.transform);
                 trigger.transform.localPosition = places[c];
                 var box = Parts.Add<BoxCollider>(trigger);
                 box.isTrigger = true;
-                box.size = new Vector3(60f, 20f, 60f);
+                box.size = new Vector3(spacing, 20f, 40f);
                 var coin = Parts.Go("Coin", trigger.transform);
                 coin.AddComponent<MeshRenderer>();
                 Parts.Add<CoinTrigger>(trigger, "_coin", coin);
@@ -415,5 +416,24 @@ static class GameScene
         foreach (var pair in cells)
             dic[pair.Key] = pair.Value;
         StandIn.Inspector.Set(dialog, field, dic);
+    }
+}
+
+class ZzProbe : MonoBehaviour
+{
+    public Rigidbody ball;
+    float _t;
+    void FixedUpdate()
+    {
+        _t += Time.deltaTime;
+        if (ball.useGravity && _t > 3f)
+        {
+            _t = 0;
+            string chunks = "";
+            foreach (var c in Object.FindObjectsOfType<ChunkData>()) chunks += c.name + "@" + c.transform.position.z + " ";
+            var pool = PathologicalGames.PoolManager.Pools.ContainsKey("Effect") ? PathologicalGames.PoolManager.Pools["Effect"] : null;
+            Debug.Log("PROBE pos " + ball.position + " vel " + ball.velocity + " coins " + ScoreManager.Coin + " goal " + ScoreManager.StopGoal
+                + " fx " + (pool != null ? pool._spawned.Count + "/" + pool.transform.childCount : "none") + " chunks " + chunks);
+        }
     }
 }

@@ -344,17 +344,12 @@ static class LoginScene
 
     // ---- parts ----
 
-    /// <summary>An input field with its "Text" and "Placeholder" children wired to it; the placeholder translated when a phrase is given.</summary>
+    /// <summary>An input field, its placeholder translated when a phrase is given.</summary>
     static InputField Field(Transform parent, string name, string placeholder, Enum phrase = null)
     {
         var input = Parts.Input(parent, name, placeholder);
-        Transform textChild = input.transform.Find("Text");
-        Text text = textChild != null ? textChild.GetComponent<Text>() : Parts.Text(input.transform, "Text");
-        Text hint = input.transform.Find("Placeholder").GetComponent<Text>();
-        input.textComponent = text;
-        input.placeholder = hint;
         if (phrase != null)
-            Phrase(hint, phrase, placeholder);
+            Phrase((Text)input.placeholder, phrase, placeholder);
         return input;
     }
 

@@ -448,15 +448,12 @@ static class MenuScene
         return go.transform;
     }
 
-    // An input field whose "Text" child shows what is typed and whose "Placeholder" shows while it is empty.
+    // An input field (its "Text" and "Placeholder" children wired to it), the placeholder translated when a phrase is given.
     static InputField Input(Transform parent, string name, string placeholder, InputField.ContentType contentType, Enum placeholderPhrase)
     {
         var input = Parts.Input(parent, name, placeholder);
         input.contentType = contentType;
-        var hint = input.transform.Find("Placeholder").GetComponent<Text>();
-        Say(hint, placeholder, placeholderPhrase);
-        input.placeholder = hint;
-        input.textComponent = Parts.Text(input.transform, "Text");
+        Say((Text)input.placeholder, placeholder, placeholderPhrase);
         return input;
     }
 
@@ -526,7 +523,7 @@ static class MenuScene
     {
         if (_blankSprite == null)
         {
-            var texture = Texture2D.whiteTexture;
+            var texture = new Texture2D(4, 4) { name = "Blank" };
             _blankSprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
             _blankSprite.name = "Blank";
         }

@@ -63,7 +63,7 @@ namespace StandIn
             UnityEngine.Object.DestroyDue();
         }
 
-        // OnApplicationQuit to every behaviour (once), then PlayerPrefs are written.
+        // OnApplicationQuit to every behaviour (once), OnDisable as the scenes close, then PlayerPrefs are written.
         public static void Quit()
         {
             QuitRequested = true;
@@ -73,6 +73,10 @@ namespace StandIn
             }
             _quitSent = true;
             Send("OnApplicationQuit", null);
+            foreach (GameObject root in World.Roots())
+            {
+                Guard(() => root.SetActive(false));
+            }
             Guard(PlayerPrefs.Save);
         }
 

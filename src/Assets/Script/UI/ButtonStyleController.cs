@@ -17,7 +17,7 @@ public class ButtonStyleController : MonoBehaviour
 
     public void ChangeText(string phrase)
     {
-        GetComponentInChildren<TextController>().ChangeText(phrase);
+        GetComponentInChildren<TextController>(true).ChangeText(phrase);
     }
 
     public void SetGoal(ButtonStyleManager.Goal goal)
