@@ -17,7 +17,7 @@ static class GameScene
     const float ChunkLength = 4019.315f;
     const float FieldWidth = 1200f;
     const float CeilingHeight = 1900f;
-    const float WallHeight = 100f;
+    const float WallHeight = CeilingHeight + 200f;
     const float WallThickness = 20f;
 
     // Where Chunk1 starts, so the ball (at z 0) stands on it.
@@ -66,7 +66,6 @@ static class GameScene
 
         CoinGroups();
         EffectPoolObject();
-        Parts.Add<ZzProbe>(Parts.Go("Probe"), "ball", ball.GetComponent<Rigidbody>());
 
         var followCamera = Parts.Go("FollowCamera");
         followCamera.transform.position = ball.transform.position + new Vector3(0f, 40f, -120f);
@@ -170,7 +169,8 @@ static class GameScene
         box.center = new Vector3(0f, -50f, ChunkLength / 2f);
         box.size = new Vector3(FieldWidth + 2f * WallThickness, 100f, ChunkLength);
 
-        // The walls' distance apart is the width the kicks aim over (ChunkData.SetDropX); they stand just outside it.
+        // The walls' distance apart is the width the kicks aim over (ChunkData.SetDropX); they stand just outside it,
+        // higher than any flight, so a ball steered sideways stays over the ground.
         Wall(t, "wall left", -1f);
         Wall(t, "wall right", 1f);
 
@@ -337,7 +337,7 @@ static class GameScene
     {
         var go = Parts.Ui("InGamePannel", canvas);
         // The panel's back button: nothing in the scripts handles it, so it stays hidden.
-        var back = Parts.Button(go.transform, "BackBtn", "Back");
+        var back = Button(go.transform, "BackBtn", "Back", LanguageLean.Button.Common.com_back);
         back.gameObject.SetActive(false);
         var countdown = Parts.Text(go.transform, "Countdown", string.Empty);
         var crt = countdown.rectTransform;
@@ -359,7 +359,7 @@ static class GameScene
 
         // The match result: a cell per player, the pot counting down, the winner mark, leave and stay.
         var official = Parts.Ui("Official", go.transform);
-        Parts.Text(official.transform, "Title", "Result");
+        Label(official.transform, "Title", "Result", LanguageLean.System.InGame.game_result);
         var winner = Parts.Image(official.transform, "Winner");
         var pot = Parts.Text(official.transform, "Pot", "0");
         var officialCells = new Dictionary<int, PlayerResultCell>();
@@ -371,26 +371,27 @@ static class GameScene
             var score = Parts.Text(cell.transform, "Score");
             officialCells[i] = Parts.Add<PlayerResultCell>(cell, "_official", true, "_player", name, "_score", score);
         }
-        var leaveOfficial = Parts.Button(official.transform, "LeaveBtn", "Leave");
-        var stayOfficial = Parts.Button(official.transform, "StayBtn", "Stay");
+        var leaveOfficial = Button(official.transform, "LeaveBtn", "Leave", LanguageLean.Button.InGame.game_leavebtn_official);
+        var stayOfficial = Button(official.transform, "StayBtn", "Stay", LanguageLean.Button.InGame.game_staybtn_official);
 
         // The practice result: a cell per round, the total, the plays left, leave and again.
         var practice = Parts.Ui("Practice", go.transform);
-        Parts.Text(practice.transform, "Title", "Practice");
+        Label(practice.transform, "Title", "Practice Result", LanguageLean.System.GamePractice.practice_resulttitle);
         var practiceCells = new Dictionary<int, PlayerResultCell>();
         for (int i = 1; i <= 3; i++)
         {
             var cell = Parts.Ui("Round" + i, practice.transform, false);
-            var label = Parts.Text(cell.transform, "Name", "Round " + i);
+            var label = Label(cell.transform, "Name", "Round " + i,
+                (LanguageLean.System.GamePractice)System.Enum.Parse(typeof(LanguageLean.System.GamePractice), "practice_round" + i));
             var score = Parts.Text(cell.transform, "Score");
             practiceCells[i] = Parts.Add<PlayerResultCell>(cell, "_official", false, "_player", label, "_score", score);
         }
-        Parts.Text(practice.transform, "TotalLabel", "Total");
+        Label(practice.transform, "TotalLabel", "Total", LanguageLean.System.GamePractice.practice_totalscore);
         var total = Parts.Text(practice.transform, "Total", "0");
-        Parts.Text(practice.transform, "TrainingCountLabel", "Plays left");
+        Label(practice.transform, "TrainingCountLabel", "Plays Left", LanguageLean.System.GamePractice.practice_round);
         var trainingCount = Parts.Text(practice.transform, "TrainingCount", string.Empty);
-        var leavePractice = Parts.Button(practice.transform, "LeaveBtn", "Leave");
-        var again = Parts.Button(practice.transform, "AgainBtn", "Again");
+        var leavePractice = Button(practice.transform, "LeaveBtn", "Leave", LanguageLean.Button.InGame.game_leavebtn_training);
+        var again = Button(practice.transform, "AgainBtn", "Again", LanguageLean.Button.InGame.game_staybtn_training);
 
         var dialog = Parts.Add<ResultDialog>(go,
             "_resultDialogOfficial", official,
@@ -408,6 +409,42 @@ static class GameScene
         return dialog;
     }
 
+    // ---- Labels in the current language (TextController with its LanguageLean phrase, as the inspector sets it) ----
+
+    static Button Button(Transform parent, string name, string label, System.Enum phrase)
+    {
+        var button = Parts.Button(parent, name, label);
+        Say(button.transform.Find("Text").GetComponent<Text>(), label, phrase);
+        return button;
+    }
+
+    static Text Label(Transform parent, string name, string label, System.Enum phrase)
+    {
+        var text = Parts.Text(parent, name, label);
+        Say(text, label, phrase);
+        return text;
+    }
+
+    // The phrase's kind (System, Button or Dialog) and page are the names of its enum's declaring class and of the enum.
+    static void Say(Text text, string defaultText, System.Enum phrase)
+    {
+        System.Type enumType = phrase.GetType();
+        var kind = (LanguageLean.Type)System.Enum.Parse(typeof(LanguageLean.Type), enumType.DeclaringType.Name);
+        var page = (LanguageLean.Page)System.Enum.Parse(typeof(LanguageLean.Page), enumType.Name);
+        var lean = new LanguageLean { currentType = kind, currentPage = page };
+        object part = kind == LanguageLean.Type.System ? lean.system : kind == LanguageLean.Type.Button ? (object)lean.button : lean.dialog;
+        foreach (FieldInfo field in part.GetType().GetFields())
+        {
+            if (field.FieldType == enumType)
+                field.SetValue(part, phrase);
+            else if (field.Name == "page")
+                field.SetValue(part, page);
+        }
+        Parts.Add<TextController>(text.gameObject,
+            "languageLean", lean,
+            "_defaultText", defaultText);
+    }
+
     /// <summary>Fills a serialized JDictionary field (of a private type) with the cells, as Unity's loader fills it.</summary>
     static void SetCells(ResultDialog dialog, string field, Dictionary<int, PlayerResultCell> cells)
     {
@@ -416,24 +453,5 @@ static class GameScene
         foreach (var pair in cells)
             dic[pair.Key] = pair.Value;
         StandIn.Inspector.Set(dialog, field, dic);
-    }
-}
-
-class ZzProbe : MonoBehaviour
-{
-    public Rigidbody ball;
-    float _t;
-    void FixedUpdate()
-    {
-        _t += Time.deltaTime;
-        if (ball.useGravity && _t > 3f)
-        {
-            _t = 0;
-            string chunks = "";
-            foreach (var c in Object.FindObjectsOfType<ChunkData>()) chunks += c.name + "@" + c.transform.position.z + " ";
-            var pool = PathologicalGames.PoolManager.Pools.ContainsKey("Effect") ? PathologicalGames.PoolManager.Pools["Effect"] : null;
-            Debug.Log("PROBE pos " + ball.position + " vel " + ball.velocity + " coins " + ScoreManager.Coin + " goal " + ScoreManager.StopGoal
-                + " fx " + (pool != null ? pool._spawned.Count + "/" + pool.transform.childCount : "none") + " chunks " + chunks);
-        }
     }
 }

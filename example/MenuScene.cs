@@ -295,6 +295,7 @@ static class MenuScene
             var model = Model(avator.transform, sit.ToString(), new Vector3(((int)sit - 2) * 2.5f, 0, 0));
             model.SetActive(false);
             var ready = Model(model.transform, "Ready", new Vector3(0, 2.5f, 0));
+            ready.AddComponent<TextMesh>().text = "Ready";
             ready.SetActive(false);
             var name = Parts.Go("Name", model.transform);
             name.transform.localPosition = new Vector3(0, -0.5f, 0);

@@ -36,14 +36,16 @@ abstract class Child : IDisposable
     public int WaitIndex(string pattern, int from = 0, double seconds = 30)
     {
         var until = DateTime.UtcNow.AddSeconds(seconds);
-        while (DateTime.UtcNow < until)
+        while (true)
         {
+            bool exited = Process.HasExited;
+            if (exited) Process.WaitForExit(); // then all its output has been read
             lock (_lines)
             {
                 for (int i = from; i < _lines.Count; i++)
                     if (Regex.IsMatch(_lines[i], pattern)) return i;
             }
-            if (Process.HasExited) break;
+            if (exited || DateTime.UtcNow >= until) break;
             Thread.Sleep(50);
         }
         throw new TimeoutException("no line matching " + pattern + " in:\n" + Output(from));

@@ -47,7 +47,7 @@ namespace SocketIO
             }
         }
 
-        private void Update()
+        private void LateUpdate()
         {
             if (_connection != null && _connection.Run.IsCompleted)
             {
@@ -119,6 +119,7 @@ namespace SocketIO
                 { "event", ev },
                 { "data", data }
             };
+            Debug.Log("[DBG] emit " + message.ToString(Formatting.None) + " f" + Time.frameCount);
             _connection.Outgoing.Writer.TryWrite(message.ToString(Formatting.None));
         }
 
@@ -149,6 +150,7 @@ namespace SocketIO
 
         private void Dispatch(SocketIOEvent socketEvent)
         {
+            Debug.Log("[DBG] got " + socketEvent.name + " " + socketEvent.status + " f" + Time.frameCount);
             List<Action<SocketIOEvent>> handlers;
             if (socketEvent.name == null || !_handlers.TryGetValue(socketEvent.name, out handlers))
             {

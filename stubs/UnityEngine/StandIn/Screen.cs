@@ -16,7 +16,7 @@ namespace StandIn
     ///   PATH [Toggle] on|off[ disabled][ blocked]
     ///   PATH [InputField] "TEXT"[ disabled][ blocked]
     ///   PATH [Slider] VALUE[ disabled][ blocked]
-    ///   PATH [Text] "TEXT"
+    ///   PATH [Text]|[TextMesh] "TEXT"
     ///   PATH [Image] SPRITE|none        (only on objects without a control)
     ///   gui Button|Label|TextArea "TEXT"
     ///   gui TextField N "TEXT"
@@ -114,6 +114,10 @@ namespace StandIn
                 {
                     lines.Add(path + " [Text] " + Quote(text.text));
                 }
+            }
+            foreach (TextMesh mesh in go.GetComponents<TextMesh>())
+            {
+                lines.Add(path + " [TextMesh] " + Quote(mesh.text));
             }
             if (!control)
             {

@@ -81,7 +81,6 @@ public class DialogManager : MonoBehaviour
         float time = 0;
         while (true)
         {
-            yield return new WaitUntil(() => { return _loading.activeSelf; });
             if (_loading.activeSelf)
             {
                 time += 1;

@@ -37,7 +37,7 @@ public class LoginPannel : NavPanel
             if (DT.Compare(DateTime.UtcNow, expired))
             {
                 Debug.Log("[Token Expired] Now:" + DateTime.UtcNow + " Expired:" + expired);
-                APIManager.LoginAPI(null);
+                APIManager.LoginAPI(EnterMenu);
             }
             else
             {
