@@ -108,6 +108,7 @@ public class RegisterPannel : NavPanel
                         DB.GetData().RoomTypes[_category].min_coin = _minCoin;
                         DB.GetData().RoomTypes[_category].max_coin = _maxCoin;
                     }
+                    SocketManager.Connect();
                     SceneLoader.instance.LoadSceneAsync(SceneLoader.Scenes.Menu, false);
                 }
                 break;

@@ -11,7 +11,7 @@ public class MenuTests
     static Game LogIn(Server server, string name)
     {
         var game = new Game(server);
-        game.WaitScreen("LoginPannel");
+        game.WaitLine("/api/system/appOnline"); // answered: a login clicked earlier enters the menu on its answer
         game.Run("type LoginPannel/ID " + name);
         game.Run("type LoginPannel/Password password1");
         game.Run("click LoginPannel/Login");
@@ -19,10 +19,11 @@ public class MenuTests
         return game;
     }
 
-    /// <summary>Clicks, then waits until the button <paramref name="shows"/> is on screen and clickable (the panel is in).</summary>
+    /// <summary>Clicks, lets the panels' 0.3 s slide end, then waits until the button <paramref name="shows"/> is clickable.</summary>
     static string Open(Game game, string click, string shows)
     {
         game.Run("click " + click);
+        game.Run("wait 0.4");
         return game.WaitScreen(shows + " [Button] enabled\n");
     }
 
@@ -30,15 +31,15 @@ public class MenuTests
     public void MainMenu()
     {
         using var server = new Server();
-        Sign(server, "boss+001");
-        using var game = LogIn(server, "boss+001");
+        Sign(server, "boss@001");
+        using var game = LogIn(server, "boss@001");
         foreach (var (button, panel) in new[] { ("GameListBtn", "GameListPannel"), ("ProfileBtn", "ProfilePannel") })
         {
             Open(game, button, panel + "/NavBar/BackBtn");
             Open(game, panel + "/NavBar/BackBtn", "ForumBtn");
         }
         var token = Regex.Match(game.Output(), "\"token\":\"(\\w+)\"").Groups[1].Value;
-        Assert.Contains("OpenURL https://forum.game-portal.example/user/app-user/login?id=boss%2B001&token=" + token + "\n", game.Run("click ForumBtn"));
+        Assert.Contains("OpenURL https://forum.game-portal.example/user/app-user/login?id=boss%40001&token=" + token + "\n", game.Run("click ForumBtn"));
     }
 
     [Fact] // job 12: profile from user/info, bonus per level from coin/dailyBonus kept for the next visit, details, shop
@@ -79,7 +80,7 @@ public class MenuTests
     }
 
     [Fact] // job 13: short of coins the store is offered; wrong amounts refused; the order's link, com_after_pay, the coins read again
-    public void TopUp()
+    public async System.Threading.Tasks.Task TopUp()
     {
         using var server = new Server();
         Sign(server, "poor0001");
@@ -110,7 +111,7 @@ public class MenuTests
             game.WaitScreen("Your coins will be updated");
             Assert.DoesNotContain("/api/user/info", game.Run("wait 1.5"));
             game.WaitLine("/api/user/info.*\"coin\":1000,", from, 5);
-            Assert.Contains("100 coins, unpaid", new HttpClient().GetStringAsync(link).Result);
+            Assert.Contains("100 coins, unpaid", await new HttpClient().GetStringAsync(link));
         }
     }
 }

@@ -40,8 +40,6 @@ public class PartsTests
         Assert.Contains("Application.Quit", game.Run("key Escape"));
     }
 
-    // ---- scenes built in the test process ----
-
     static void Load(Action build)
     {
         StandIn.Scenes.Register("Parts", build);
@@ -121,7 +119,8 @@ public class PartsTests
         am.Play(UI.com_back, 0.5f);
         Assert.Equal((0.5f, "com_back"), (ui.volume, ui.lastOneShot.name));
         am.Play(Sound.soccer_kick, 0.3f);
-        Assert.Equal("soccer_kick", am.audioDic[AudioManager.AudioType.Sound].audioSource.lastOneShot.name);
+        var sound = am.audioDic[AudioManager.AudioType.Sound].audioSource;
+        Assert.Equal((0.3f, "soccer_kick"), (sound.volume, sound.lastOneShot.name));
 
         music.clip = am.audioDic[AudioManager.AudioType.Music].audioClipDic["mainmenu"];
         music.Play();

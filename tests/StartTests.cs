@@ -69,6 +69,8 @@ public class StartTests
         game.Run("click RegisterPannel/Register");
         game.WaitScreen("MainMenuPannel");
         Assert.Contains("/api/room/category?:::{\"status\":\"Success\"", game.Output());
+        game.Run("click GameListBtn");
+        game.WaitScreen("GameListPannel/Content/RoomList"); // the socket is connected
     }
 
     [Fact] // job 3: log in: disabled until filled, wrong password, success with socket, profile, categories, wallet

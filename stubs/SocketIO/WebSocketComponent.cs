@@ -47,6 +47,7 @@ namespace SocketIO
             }
         }
 
+        // After the frame's coroutines: a panel opened on one event has entered before the next event comes.
         private void LateUpdate()
         {
             if (_connection != null && _connection.Run.IsCompleted)
@@ -119,7 +120,6 @@ namespace SocketIO
                 { "event", ev },
                 { "data", data }
             };
-            Debug.Log("[DBG] emit " + message.ToString(Formatting.None) + " f" + Time.frameCount);
             _connection.Outgoing.Writer.TryWrite(message.ToString(Formatting.None));
         }
 
@@ -150,7 +150,6 @@ namespace SocketIO
 
         private void Dispatch(SocketIOEvent socketEvent)
         {
-            Debug.Log("[DBG] got " + socketEvent.name + " " + socketEvent.status + " f" + Time.frameCount);
             List<Action<SocketIOEvent>> handlers;
             if (socketEvent.name == null || !_handlers.TryGetValue(socketEvent.name, out handlers))
             {

@@ -63,6 +63,19 @@ namespace UnityEngine
             _toDestroy.Add((obj, Time.Now + Math.Max(0f, t)));
         }
 
+        // Due to go at the end of this frame (itself or an object above it): Unity calls no Start on it.
+        internal static bool Dying(Component c)
+        {
+            for (Transform t = c.transform; t != null; t = t.parent)
+            {
+                if (_toDestroy.Exists(d => d.at <= Time.Now && (d.target == t.gameObject || d.target == c)))
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject ?? (target as Component)?.gameObject;

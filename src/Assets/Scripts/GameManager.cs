@@ -498,6 +498,7 @@ public class GameManager : MonoBehaviour
         GetPowerAndAngle(room);
 
         GameListPannel.navController.OpenPanel("GameRoomPannel", GameListPannel.CurrentProperty);
+        GameListPannel.navController.IGnorePannelInStack(RoomCreatePannel);
         instance.CurrentState = State.Wait;
     }
 
@@ -537,11 +538,11 @@ public class GameManager : MonoBehaviour
         int inRoomUserMax = NewTonJsonUtil.TryValue<int>(room, "inRoomUserMax");
         int coinTmp = NewTonJsonUtil.TryValue<int>(room, "coin");
 
-        GameRoomPannel.AssignData(number, inRoomUserNow, inRoomUserMax, coinTmp);
-
         JArray users = NewTonJsonUtil.TryValue<JArray>(room, "roomUsers");
 
         CheckPlayer(users);
+
+        GameRoomPannel.AssignData(number, inRoomUserNow, inRoomUserMax, coinTmp);
     }
 
     private void LeaveRoom(SocketIOEvent iOEvent)

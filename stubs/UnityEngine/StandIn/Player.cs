@@ -101,7 +101,7 @@ namespace StandIn
             _startQueue.Clear();
             foreach (MonoBehaviour mb in batch)
             {
-                if (!mb._destroyed && !mb._started && mb._enabled && mb._enabledCalled && mb.gameObject.activeInHierarchy)
+                if (!mb._destroyed && !mb._started && mb._enabled && mb._enabledCalled && mb.gameObject.activeInHierarchy && !UnityEngine.Object.Dying(mb))
                 {
                     mb._started = true;
                     Messages.Send(mb, "Start");

@@ -150,6 +150,7 @@ public class GameRoomPannel : NavPanel
         AudioManager.instanse.Play(UI.joinroom, 1);
         AudioManager.instanse.Play(Music.in_room_waiting);
         Reset3DUI();
+        _ready = false;
 
         if (inputData != null)
         {

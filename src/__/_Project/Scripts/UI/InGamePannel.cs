@@ -90,6 +90,7 @@ public class InGamePannel : NavPanel
         _resultDialog.CloseResult();
 
         _once = true;
+        _timeout = false;
     }
 
     internal void SetResult(int rank, string playerID, string totalScore)

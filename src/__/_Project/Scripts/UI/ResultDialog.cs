@@ -129,6 +129,7 @@ public class ResultDialog : MonoBehaviour
         {
             _coinCountDownPlay = false;
             _time = 0;
+            _coinText.text = "0";
             AudioManager.instanse.Stop(AudioManager.AudioType.UI);
         }
     }

@@ -1,0 +1,165 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Net.WebSockets;
+using System.Text;
+using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
+using System.Threading;
+using System.Threading.Tasks;
+using Xunit;
+
+public class MatchTests
+{
+    /// <summary>Another player in the room: the test speaking the socket protocol itself.</summary>
+    sealed class Peer : IDisposable
+    {
+        readonly ClientWebSocket _ws = new ClientWebSocket();
+        readonly List<JsonNode> _got = new List<JsonNode>();
+        int _seen;
+        public readonly string Token;
+
+        public Peer(Server server, string name)
+        {
+            Token = (string)Sign(server, name)["data"]["user"]["token"];
+            _ws.ConnectAsync(new Uri("ws://127.0.0.1:" + server.Port + "/?token=" + Token), default).Wait();
+            Task.Run(async () =>
+            {
+                var buffer = new byte[8192];
+                var message = new MemoryStream();
+                while (true)
+                {
+                    var r = await _ws.ReceiveAsync(buffer, default);
+                    if (r.MessageType == WebSocketMessageType.Close) return;
+                    message.Write(buffer, 0, r.Count);
+                    if (!r.EndOfMessage) continue;
+                    lock (_got) _got.Add(JsonNode.Parse(message.ToArray()));
+                    message.SetLength(0);
+                }
+            });
+        }
+
+        public void Send(string ev, params string[] pairs)
+        {
+            var data = new JsonObject();
+            for (int i = 0; i < pairs.Length; i += 2) data[pairs[i]] = pairs[i + 1];
+            _ws.SendAsync(Encoding.UTF8.GetBytes(new JsonObject { ["event"] = ev, ["data"] = data }.ToJsonString()), WebSocketMessageType.Text, true, default).Wait();
+        }
+
+        public void Kick(string room, int round, string distance) => Send("kicked", "number", room, "distance", distance, "coins", "0", "stop_goal", "0", "round", round.ToString());
+
+        /// <summary>The data of the next event <paramref name="ev"/> (after the last one waited for) that matches.</summary>
+        public JsonNode Wait(string ev, Func<JsonNode, bool> match = null, double seconds = 60)
+        {
+            for (var until = DateTime.UtcNow.AddSeconds(seconds); DateTime.UtcNow < until; Thread.Sleep(50))
+                lock (_got)
+                    for (int i = _seen; i < _got.Count; i++)
+                        if ((string)_got[i]["event"] == ev && (match == null || match(_got[i]["data"])))
+                        {
+                            _seen = i + 1;
+                            return _got[i]["data"];
+                        }
+            throw new TimeoutException("no " + ev + string.Join("\n", _got.Select(g => g.ToJsonString())));
+        }
+
+        public void Dispose() => _ws.Dispose();
+    }
+
+    static JsonNode Sign(Server server, string name) => JsonNode.Parse(new HttpClient().PostAsync("http://127.0.0.1:" + server.Port + "/api/user/sign",
+        new FormUrlEncodedContent(new Dictionary<string, string> { ["name"] = name, ["password"] = "password1", ["email"] = "a@b.com", ["referer_name"] = "" })).Result.Content.ReadAsStringAsync().Result);
+
+    static string Score(JsonNode kicked, string name) => kicked["roomUser"].AsArray().First(u => (string)u["name"] == name)["score"].ToString();
+
+    static bool Round(JsonNode kicked, int round, bool finished) => (int)kicked["round"] == round && (int)kicked["round_finish"] == (finished ? 1 : 0);
+
+    /// <summary>The peers join the game's room and get ready; the game (host) starts the match.</summary>
+    static void Start(Game game, string room, params Peer[] peers)
+    {
+        foreach (var p in peers)
+        {
+            p.Send("joinRoom", "number", room, "privatePw", "");
+            p.Send("ready", "number", room, "ready", "1");
+            p.Wait("roomdetail");
+        }
+        game.WaitScreen("PlayerC/Ready [TextMesh]");
+        game.Run("click StartBtn");
+        peers[0].Wait("startgame");
+        game.WaitScreen("Countdown");
+    }
+
+    [Fact] // job 11: three rounds with two socket players, the result and the pot to the winner; Stay and a new match; Leave
+    public void Match()
+    {
+        using var server = new Server();
+        using var bob = new Peer(server, "bobby001");
+        using var carol = new Peer(server, "carol001");
+        Sign(server, "alice001");
+        using var game = new Game(server);
+        game.WaitScreen("LoginPannel");
+        game.Run("type LoginPannel/ID alice001");
+        game.Run("type LoginPannel/Password password1");
+        game.Run("click LoginPannel/Login");
+        game.WaitScreen("ForumBtn [Button] enabled\n");
+        game.Run("click GameListBtn");
+        game.WaitScreen("CreateRoomBtn [Button] enabled");
+        game.Run("click CreateRoomBtn");
+        game.WaitScreen("CreateBtn [Button] enabled");
+        game.Run("click CreateBtn");
+        string room = Regex.Match(game.WaitScreen("StartBtn [Button]"), "RoomID \\[Text\\] \"(\\d+)\"").Groups[1].Value;
+        Start(game, room, bob, carol);
+
+        // round 1: two taps send the codes, the server's values (not practice ones) kick the ball
+        int from = game.Count;
+        game.Run("tap");
+        game.Run("wait 0.3");
+        game.Run("tap");
+        game.WaitLine("^power:\\d+$", from);
+        game.Run("timescale 10");
+        string mine = Score(bob.Wait("kicked", k => Round(k, 1, false)), "alice001");
+        var s = game.WaitScreen("Player1/Score [Text] \"" + mine + "\"");
+        Assert.Contains("Pot [Text] \"150\"", s);
+        // waiting for the others she practises (the countdown kicks a practice ball); their scores come in
+        game.WaitLine("^power:\\d+\\.\\d", from);
+        bob.Kick(room, 1, "1000");
+        game.WaitScreen("Player2/Score [Text] \"1000\"");
+        carol.Kick(room, 1, "500");
+        bob.Wait("kicked", k => Round(k, 1, true));
+        // rounds 2 and 3: her countdown kicks; the others follow
+        for (int r = 2; r <= 3; r++)
+        {
+            bob.Wait("kicked", k => Round(k, r, false) && Score(k, "alice001") != "0");
+            bob.Kick(room, r, r == 3 ? "1000000" : "1000");
+            carol.Kick(room, r, "500");
+        }
+        var over = bob.Wait("gameover");
+        s = game.WaitScreen("Pot [Text] \"0\"");
+        var totals = over["roomUser"].AsArray();
+        for (int i = 0; i < 3; i++)
+            Assert.Contains("Player" + (i + 1) + "/Name [Text] \"" + totals[i]["name"] + "\"\n" + "Canvas/InGamePannel/ResultDialog/Official/Player" + (i + 1)
+                + "/Score [Text] \"" + totals[i]["score"] + "\"", s);
+        Assert.Contains("Official/Winner [Image]", s);
+        Assert.Contains("StayBtn [Button] enabled", s);
+        Assert.Contains("LeaveBtn [Button] enabled", s);
+        Assert.Equal("bobby001", (string)over["winner"]);
+        var info = new HttpRequestMessage(HttpMethod.Get, "http://127.0.0.1:" + server.Port + "/api/user/info") { Headers = { { "token", bob.Token } } };
+        Assert.Contains("\"coin\":1100,", new HttpClient().SendAsync(info).Result.Content.ReadAsStringAsync().Result);
+
+        // Stay: back in the same room, where a new match starts
+        game.Run("click StayBtn");
+        Assert.Contains("scene Menu", game.WaitScreen("GameRoomPannel/Content/Info/RoomID [Text] \"" + room + "\""));
+        Start(game, room, bob, carol);
+        for (int r = 1; r <= 3; r++)
+        {
+            bob.Kick(room, r, "1000");
+            carol.Kick(room, r, "500");
+            bob.Wait("kicked", k => Round(k, r, true), 90);
+        }
+        // Leave: back in the lobby
+        game.WaitScreen("LeaveBtn [Button] enabled");
+        game.Run("click LeaveBtn");
+        Assert.Equal("alice001", (string)bob.Wait("leaveroom")["user_name"]);
+        Assert.Contains("scene Menu", game.WaitScreen("GameListPannel/Content/CreateRoomBtn [Button] enabled"));
+    }
+}
