@@ -97,6 +97,9 @@ public class MatchTests
         using var carol = new Peer(server, "carol001");
         Sign(server, "alice001");
         using var game = new Game(server);
+        try { Body(server, bob, carol, game); } finally { File.WriteAllText("/tmp/m8/game.log", game.Output()); File.WriteAllText("/tmp/m8/server.log", server.Output()); }
+    }
+    void Body(Server server, Peer bob, Peer carol, Game game) {
         game.WaitScreen("LoginPannel");
         game.Run("type LoginPannel/ID alice001");
         game.Run("type LoginPannel/Password password1");
