@@ -110,7 +110,7 @@ public class MatchTests
         game.Run("click CreateRoomBtn");
         game.WaitScreen("CreateBtn [Button] enabled");
         game.Run("click CreateBtn");
-        string room = Regex.Match(game.WaitScreen("StartBtn [Button]"), "RoomID \\[Text\\] \"(\\d+)\"").Groups[1].Value;
+        string room = Regex.Match(game.WaitScreen("People [Text] \"1/5\""), "RoomID \\[Text\\] \"(\\d+)\"").Groups[1].Value;
         Start(game, room, bob, carol);
 
         // round 1: two taps send the codes, the server's values (not practice ones) kick the ball
