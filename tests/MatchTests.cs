@@ -27,16 +27,13 @@ public class MatchTests
             _ws.ConnectAsync(new Uri("ws://127.0.0.1:" + server.Port + "/?token=" + Token), default).Wait();
             Task.Run(async () =>
             {
-                var buffer = new byte[8192];
-                var message = new MemoryStream();
-                while (true)
+                for (var message = new MemoryStream(); ; )
                 {
+                    var buffer = new byte[8192];
                     var r = await _ws.ReceiveAsync(buffer, default);
-                    if (r.MessageType == WebSocketMessageType.Close) return;
                     message.Write(buffer, 0, r.Count);
-                    if (!r.EndOfMessage) continue;
-                    lock (_got) _got.Add(JsonNode.Parse(message.ToArray()));
-                    message.SetLength(0);
+                    if (r.EndOfMessage) lock (_got) _got.Add(JsonNode.Parse(message.ToArray()));
+                    if (r.EndOfMessage) message.SetLength(0);
                 }
             });
         }
@@ -50,7 +47,7 @@ public class MatchTests
 
         public void Kick(string room, int round, string distance) => Send("kicked", "number", room, "distance", distance, "coins", "0", "stop_goal", "0", "round", round.ToString());
 
-        /// <summary>The data of the next event <paramref name="ev"/> (after the last one waited for) that matches.</summary>
+        /// <summary>The data of the next event <paramref name="ev"/> that matches, after the last one waited for.</summary>
         public JsonNode Wait(string ev, Func<JsonNode, bool> match = null, double seconds = 60)
         {
             for (var until = DateTime.UtcNow.AddSeconds(seconds); DateTime.UtcNow < until; Thread.Sleep(50))
@@ -61,7 +58,7 @@ public class MatchTests
                             _seen = i + 1;
                             return _got[i]["data"];
                         }
-            throw new TimeoutException("no " + ev + string.Join("\n", _got.Select(g => g.ToJsonString())));
+            throw new TimeoutException("no " + ev);
         }
 
         public void Dispose() => _ws.Dispose();
@@ -74,15 +71,11 @@ public class MatchTests
 
     static bool Round(JsonNode kicked, int round, bool finished) => (int)kicked["round"] == round && (int)kicked["round_finish"] == (finished ? 1 : 0);
 
-    /// <summary>The peers join the game's room and get ready; the game (host) starts the match.</summary>
+    /// <summary>The peers in the game's room get ready; the game (host) starts the match.</summary>
     static void Start(Game game, string room, params Peer[] peers)
     {
         foreach (var p in peers)
-        {
-            p.Send("joinRoom", "number", room, "privatePw", "");
             p.Send("ready", "number", room, "ready", "1");
-            p.Wait("roomdetail");
-        }
         game.WaitScreen("PlayerC/Ready [TextMesh]");
         game.Run("click StartBtn");
         peers[0].Wait("startgame");
@@ -97,12 +90,10 @@ public class MatchTests
         using var carol = new Peer(server, "carol001");
         Sign(server, "alice001");
         using var game = new Game(server);
-        try { Body(server, bob, carol, game); } finally { File.WriteAllText("/tmp/m8/game.log", game.Output()); File.WriteAllText("/tmp/m8/server.log", server.Output()); }
-    }
-    void Body(Server server, Peer bob, Peer carol, Game game) {
         game.WaitScreen("LoginPannel");
         game.Run("type LoginPannel/ID alice001");
         game.Run("type LoginPannel/Password password1");
+        game.WaitScreen("LoginPannel/Login [Button] enabled\n"); // not under the version check's loading
         game.Run("click LoginPannel/Login");
         game.WaitScreen("ForumBtn [Button] enabled\n");
         game.Run("click GameListBtn");
@@ -111,6 +102,9 @@ public class MatchTests
         game.WaitScreen("CreateBtn [Button] enabled");
         game.Run("click CreateBtn");
         string room = Regex.Match(game.WaitScreen("People [Text] \"1/5\""), "RoomID \\[Text\\] \"(\\d+)\"").Groups[1].Value;
+        bob.Send("joinRoom", "number", room, "privatePw", "");
+        bob.Wait("joinroomresult"); // bob in the second seat
+        carol.Send("joinRoom", "number", room, "privatePw", "");
         Start(game, room, bob, carol);
 
         // round 1: two taps send the codes, the server's values (not practice ones) kick the ball
@@ -140,8 +134,7 @@ public class MatchTests
         s = game.WaitScreen("Pot [Text] \"0\"");
         var totals = over["roomUser"].AsArray();
         for (int i = 0; i < 3; i++)
-            Assert.Contains("Player" + (i + 1) + "/Name [Text] \"" + totals[i]["name"] + "\"\n" + "Canvas/InGamePannel/ResultDialog/Official/Player" + (i + 1)
-                + "/Score [Text] \"" + totals[i]["score"] + "\"", s);
+            Assert.Contains($"Player{i + 1}/Name [Text] \"{totals[i]["name"]}\"\nCanvas/InGamePannel/ResultDialog/Official/Player{i + 1}/Score [Text] \"{totals[i]["score"]}\"", s);
         Assert.Contains("Official/Winner [Image]", s);
         Assert.Contains("StayBtn [Button] enabled", s);
         Assert.Contains("LeaveBtn [Button] enabled", s);
