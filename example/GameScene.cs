@@ -428,21 +428,7 @@ static class GameScene
     // The phrase's kind (System, Button or Dialog) and page are the names of its enum's declaring class and of the enum.
     static void Say(Text text, string defaultText, System.Enum phrase)
     {
-        System.Type enumType = phrase.GetType();
-        var kind = (LanguageLean.Type)System.Enum.Parse(typeof(LanguageLean.Type), enumType.DeclaringType.Name);
-        var page = (LanguageLean.Page)System.Enum.Parse(typeof(LanguageLean.Page), enumType.Name);
-        var lean = new LanguageLean { currentType = kind, currentPage = page };
-        object part = kind == LanguageLean.Type.System ? lean.system : kind == LanguageLean.Type.Button ? (object)lean.button : lean.dialog;
-        foreach (FieldInfo field in part.GetType().GetFields())
-        {
-            if (field.FieldType == enumType)
-                field.SetValue(part, phrase);
-            else if (field.Name == "page")
-                field.SetValue(part, page);
-        }
-        Parts.Add<TextController>(text.gameObject,
-            "languageLean", lean,
-            "_defaultText", defaultText);
+        LoginScene.Phrase(text, phrase, defaultText);
     }
 
     /// <summary>Fills a serialized JDictionary field (of a private type) with the cells, as Unity's loader fills it.</summary>

@@ -478,23 +478,8 @@ static class MenuScene
     // It shows the phrase in the current language, else the default text.
     static void Say(Text text, string defaultText, Enum phrase)
     {
-        if (phrase == null)
-            return;
-        Type enumType = phrase.GetType();
-        var kind = (LanguageLean.Type)Enum.Parse(typeof(LanguageLean.Type), enumType.DeclaringType.Name);
-        var page = (LanguageLean.Page)Enum.Parse(typeof(LanguageLean.Page), enumType.Name);
-        var lean = new LanguageLean { currentType = kind, currentPage = page };
-        object part = kind == LanguageLean.Type.System ? lean.system : kind == LanguageLean.Type.Button ? (object)lean.button : lean.dialog;
-        foreach (FieldInfo field in part.GetType().GetFields())
-        {
-            if (field.FieldType == enumType)
-                field.SetValue(part, phrase);
-            else if (field.Name == "page")
-                field.SetValue(part, page);
-        }
-        Parts.Add<TextController>(text.gameObject,
-            "languageLean", lean,
-            "_defaultText", defaultText);
+        if (phrase != null)
+            LoginScene.Phrase(text, phrase, defaultText);
     }
 
     // A blank 3D model: a mesh with its renderer.
