@@ -157,8 +157,7 @@ public class LobbyTests
         game.Run("timescale 4");
         foreach (var g in new[] { g2, g3, g4 }) g.Join(room);
         Has(game.WaitScreen("People [Text] \"5/5\""), "StartBtn [Button] disabled");
-        foreach (var g in new[] { g2, g3, g4 }) g.Ready(room);
-        game.WaitScreen("scene Game");
+        game.WaitScreen("scene Game"); // full: the countdown starts it, the guests not all ready
         foreach (var g in new[] { g1, g2, g3, g4 }) g.Wait("startgame\",\"status\":\"0");
     }
 }

@@ -132,7 +132,9 @@ public class MatchTests
         }
         var over = bob.Wait("gameover");
         s = game.WaitScreen("Pot [Text] \"0\"");
-        var totals = over["roomUser"].AsArray();
+        var totals = over["roomUser"].AsArray(); // the ranking: best total first
+        Assert.Equal("bobby001", (string)totals[0]["name"]);
+        Assert.True((float)totals[1]["score"] >= (float)totals[2]["score"]);
         for (int i = 0; i < 3; i++)
             Assert.Contains($"Player{i + 1}/Name [Text] \"{totals[i]["name"]}\"\nCanvas/InGamePannel/ResultDialog/Official/Player{i + 1}/Score [Text] \"{totals[i]["score"]}\"", s);
         Assert.Contains("Official/Winner [Image]", s);

@@ -379,7 +379,7 @@ sealed class Sockets
         {
             fail = "人數不足";
         }
-        else if (room.Members.Any(m => m != conn && !room.Ready.Contains(m)))
+        else if (room.Members.Count < RoomMax && room.Members.Any(m => m != conn && !room.Ready.Contains(m)))
         {
             fail = "尚有玩家未準備";
         }
@@ -478,7 +478,7 @@ sealed class Sockets
             ["number"] = room.Number,
             ["winner"] = best.Name ?? "",
             ["pot"] = room.Pot,
-            ["roomUser"] = new JsonArray(totals.Select(t => (JsonNode)new JsonObject { ["name"] = t.Name, ["score"] = t.Total }).ToArray()),
+            ["roomUser"] = new JsonArray(totals.OrderByDescending(t => t.Total).Select(t => (JsonNode)new JsonObject { ["name"] = t.Name, ["score"] = t.Total }).ToArray()),
         });
         room.Started = false;
         room.Round = 0;
