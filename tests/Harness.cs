@@ -3,8 +3,13 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net.Http;
+using System.Net.WebSockets;
+using System.Text;
+using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using System.Threading;
+using System.Threading.Tasks;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
@@ -73,6 +78,76 @@ sealed class Server : Child
     {
         Port = int.Parse(Regex.Match(WaitLine("listening on"), @"127\.0\.0\.1:(\d+)").Groups[1].Value);
     }
+
+    /// <summary>Signs up a new account with the password "password1"; returns the server's answer.</summary>
+    public JsonNode Sign(string name, string referer = "") => JsonNode.Parse(new HttpClient().PostAsync("http://127.0.0.1:" + Port + "/api/user/sign",
+        new FormUrlEncodedContent(new Dictionary<string, string> { ["name"] = name, ["password"] = "password1", ["email"] = "a@b.com", ["referer_name"] = referer }))
+        .Result.EnsureSuccessStatusCode().Content.ReadAsStringAsync().Result);
+}
+
+/// <summary>Another player, a new account: the test speaking the socket protocol itself.</summary>
+sealed class Peer : IDisposable
+{
+    readonly ClientWebSocket _ws = new ClientWebSocket();
+    readonly List<JsonNode> _got = new List<JsonNode>();
+    int _seen;
+    public readonly string Token;
+
+    public Peer(Server server, string name)
+    {
+        Token = (string)server.Sign(name)["data"]["user"]["token"];
+        _ws.ConnectAsync(new Uri("ws://127.0.0.1:" + server.Port + "/?token=" + Token), default).Wait();
+        Task.Run(async () =>
+        {
+            for (var message = new MemoryStream(); ; )
+            {
+                var buffer = new byte[8192];
+                var r = await _ws.ReceiveAsync(buffer, default);
+                message.Write(buffer, 0, r.Count);
+                if (r.EndOfMessage) lock (_got) _got.Add(JsonNode.Parse(message.ToArray()));
+                if (r.EndOfMessage) message.SetLength(0);
+            }
+        });
+    }
+
+    public void Send(string ev, params string[] pairs)
+    {
+        var data = new JsonObject();
+        for (int i = 0; i < pairs.Length; i += 2) data[pairs[i]] = pairs[i + 1];
+        _ws.SendAsync(Encoding.UTF8.GetBytes(new JsonObject { ["event"] = ev, ["data"] = data }.ToJsonString()), WebSocketMessageType.Text, true, default).Wait();
+    }
+
+    /// <summary>The data of the next event <paramref name="ev"/> with status 0 that matches, after the last one waited for.</summary>
+    public JsonNode Wait(string ev, Func<JsonNode, bool> match = null, double seconds = 60)
+    {
+        for (var until = DateTime.UtcNow.AddSeconds(seconds); DateTime.UtcNow < until; Thread.Sleep(50))
+            lock (_got)
+                for (int i = _seen; i < _got.Count; i++)
+                    if ((string)_got[i]["event"] == ev && (string)_got[i]["status"] == "0" && (match == null || match(_got[i]["data"])))
+                    {
+                        _seen = i + 1;
+                        return _got[i]["data"];
+                    }
+        throw new TimeoutException("no " + ev);
+    }
+
+    /// <summary>Creates a room and joins it; returns its number.</summary>
+    public string Create(string category, string coin = "", string pw = "")
+    {
+        Send("createRoom", "category", category, "type", pw == "" ? "O" : "P", "coin", coin, "privatePw", pw);
+        return Join((string)Wait("createroomresult")["createRoomNumber"], pw);
+    }
+
+    public string Join(string number, string pw = "")
+    {
+        Send("joinRoom", "number", number, "privatePw", pw);
+        Wait("joinroomresult");
+        return number;
+    }
+
+    public void Ready(string number) => Send("ready", "number", number, "ready", "1");
+
+    public void Dispose() => _ws.Dispose();
 }
 
 /// <summary>The example program, started as a user starts it, driven by the player's commands.</summary>

@@ -1,61 +1,14 @@
 using System;
-using System.Collections.Generic;
-using System.Net.Http;
-using System.Net.WebSockets;
-using System.Text;
-using System.Text.RegularExpressions;
-using System.Threading;
-using System.Threading.Tasks;
+using System.Linq;
+using System.Text.Json.Nodes;
 using Xunit;
 
 public class LobbyTests
 {
-    static string Sign(Server server, string name) => Regex.Match(new HttpClient().PostAsync("http://127.0.0.1:" + server.Port + "/api/user/sign",
-        new FormUrlEncodedContent(new Dictionary<string, string> { ["name"] = name, ["password"] = "password1", ["email"] = "a@b.com", ["referer_name"] = "" }))
-        .Result.Content.ReadAsStringAsync().Result, "\"token\":\"(\\w+)\"").Groups[1].Value;
-
-    /// <summary>Another player, speaking the socket protocol.</summary>
-    sealed class Peer : IDisposable
-    {
-        readonly ClientWebSocket _ws = new ClientWebSocket();
-        readonly List<string> _got = new List<string>();
-        int _seen;
-
-        public Peer(Server server, string name)
-        {
-            _ws.ConnectAsync(new Uri("ws://127.0.0.1:" + server.Port + "/?token=" + Sign(server, name)), default).Wait();
-            Task.Run(async () => { var b = new byte[1 << 16]; for (WebSocketReceiveResult r; (r = await _ws.ReceiveAsync(b, default)).Count > 0;) lock (_got) _got.Add(Encoding.UTF8.GetString(b, 0, r.Count)); });
-        }
-
-        public void Send(string ev, string data) => _ws.SendAsync(Encoding.UTF8.GetBytes("{\"event\":\"" + ev + "\",\"data\":{" + data + "}}"), WebSocketMessageType.Text, true, default).Wait();
-
-        /// <summary>The first message after the one last waited for that matches.</summary>
-        public string Wait(string pattern)
-        {
-            for (var until = DateTime.UtcNow.AddSeconds(30); DateTime.UtcNow < until; Thread.Sleep(50))
-                lock (_got)
-                    for (; _seen < _got.Count; _seen++)
-                        if (Regex.IsMatch(_got[_seen], pattern)) return _got[_seen++];
-            throw new TimeoutException(pattern);
-        }
-
-        public string Create(string category, string coin = "", string pw = "")
-        {
-            Send("createRoom", $"\"category\":\"{category}\",\"type\":\"{(pw == "" ? "O" : "P")}\",\"coin\":\"{coin}\",\"privatePw\":\"{pw}\"");
-            return Join(Regex.Match(Wait("createroomresult"), "Number\":\"(\\d+)").Groups[1].Value, pw);
-        }
-
-        public string Join(string number, string pw = "") { Send("joinRoom", $"\"number\":\"{number}\",\"privatePw\":\"{pw}\""); Wait("joinroomresult\",\"status\":\"0"); return number; }
-
-        public void Ready(string number) => Send("ready", $"\"number\":\"{number}\",\"ready\":\"1\"");
-
-        public void Dispose() => _ws.Dispose();
-    }
-
     /// <summary>A new account logged in, in the lobby once it has answered.</summary>
     static Game Enter(Server server, string name)
     {
-        Sign(server, name);
+        server.Sign(name);
         var game = new Game(server);
         game.WaitLine("/api/system/appOnline");
         game.Run("type LoginPannel/ID " + name);
@@ -74,6 +27,8 @@ public class LobbyTests
     }
 
     static void Has(string screen, params string[] parts) { foreach (var p in parts) Assert.Contains(p, screen); }
+
+    static Func<JsonNode, bool> Ready(string name, int ready) => room => room["roomUsers"].AsArray().Any(u => (string)u["user_name"] == name && (int)u["is_ready"] == ready);
 
     static string Cell(string number) => "RoomID [Text] \"" + number + "\"";
 
@@ -140,14 +95,14 @@ public class LobbyTests
         for (int i = 0; i < 2; i++) // ready, leave while ready, join again: ready, not ready
         {
             game.Run("click ReadyBtn");
-            host.Wait("\"room0001\",\"is_ready\":1");
+            host.Wait("roomdetail", Ready("room0001", 1));
             game.WaitScreen("PlayerB/Ready [TextMesh]");
             if (i == 0) Click(game, "GameRoomPannel/NavBar/BackBtn", "CreateRoomBtn [Button] enabled");
             Click(game, i == 0 ? "RoomCell(Clone)" : "ReadyBtn", "ReadyBtn [Button] enabled");
         }
-        host.Wait("\"room0001\",\"is_ready\":0");
+        host.Wait("roomdetail", Ready("room0001", 0));
         Assert.DoesNotContain("PlayerB/Ready", game.Screen());
-        host.Send("leaveRoom", "\"number\":\"" + room + "\""); // the game's player becomes host
+        host.Send("leaveRoom", "number", room); // the game's player becomes host
         game.WaitScreen("StartBtn [Button] disabled");
         using Peer g1 = new Peer(server, "peerg001"), g2 = new Peer(server, "peerg002"), g3 = new Peer(server, "peerg003"), g4 = new Peer(server, "peerg004");
         g1.Join(room);
@@ -158,6 +113,6 @@ public class LobbyTests
         foreach (var g in new[] { g2, g3, g4 }) g.Join(room);
         Has(game.WaitScreen("People [Text] \"5/5\""), "StartBtn [Button] disabled");
         game.WaitScreen("scene Game"); // full: the countdown starts it, the guests not all ready
-        foreach (var g in new[] { g1, g2, g3, g4 }) g.Wait("startgame\",\"status\":\"0");
+        foreach (var g in new[] { g1, g2, g3, g4 }) g.Wait("startgame"); // status 0
     }
 }

@@ -1,71 +1,12 @@
-using System;
-using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Net.Http;
-using System.Net.WebSockets;
-using System.Text;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
-using System.Threading;
-using System.Threading.Tasks;
 using Xunit;
 
 public class MatchTests
 {
-    /// <summary>Another player in the room: the test speaking the socket protocol itself.</summary>
-    sealed class Peer : IDisposable
-    {
-        readonly ClientWebSocket _ws = new ClientWebSocket();
-        readonly List<JsonNode> _got = new List<JsonNode>();
-        int _seen;
-        public readonly string Token;
-
-        public Peer(Server server, string name)
-        {
-            Token = (string)Sign(server, name)["data"]["user"]["token"];
-            _ws.ConnectAsync(new Uri("ws://127.0.0.1:" + server.Port + "/?token=" + Token), default).Wait();
-            Task.Run(async () =>
-            {
-                for (var message = new MemoryStream(); ; )
-                {
-                    var buffer = new byte[8192];
-                    var r = await _ws.ReceiveAsync(buffer, default);
-                    message.Write(buffer, 0, r.Count);
-                    if (r.EndOfMessage) lock (_got) _got.Add(JsonNode.Parse(message.ToArray()));
-                    if (r.EndOfMessage) message.SetLength(0);
-                }
-            });
-        }
-
-        public void Send(string ev, params string[] pairs)
-        {
-            var data = new JsonObject();
-            for (int i = 0; i < pairs.Length; i += 2) data[pairs[i]] = pairs[i + 1];
-            _ws.SendAsync(Encoding.UTF8.GetBytes(new JsonObject { ["event"] = ev, ["data"] = data }.ToJsonString()), WebSocketMessageType.Text, true, default).Wait();
-        }
-
-        public void Kick(string room, int round, string distance) => Send("kicked", "number", room, "distance", distance, "coins", "0", "stop_goal", "0", "round", round.ToString());
-
-        /// <summary>The data of the next event <paramref name="ev"/> that matches, after the last one waited for.</summary>
-        public JsonNode Wait(string ev, Func<JsonNode, bool> match = null, double seconds = 60)
-        {
-            for (var until = DateTime.UtcNow.AddSeconds(seconds); DateTime.UtcNow < until; Thread.Sleep(50))
-                lock (_got)
-                    for (int i = _seen; i < _got.Count; i++)
-                        if ((string)_got[i]["event"] == ev && (match == null || match(_got[i]["data"])))
-                        {
-                            _seen = i + 1;
-                            return _got[i]["data"];
-                        }
-            throw new TimeoutException("no " + ev);
-        }
-
-        public void Dispose() => _ws.Dispose();
-    }
-
-    static JsonNode Sign(Server server, string name) => JsonNode.Parse(new HttpClient().PostAsync("http://127.0.0.1:" + server.Port + "/api/user/sign",
-        new FormUrlEncodedContent(new Dictionary<string, string> { ["name"] = name, ["password"] = "password1", ["email"] = "a@b.com", ["referer_name"] = "" })).Result.Content.ReadAsStringAsync().Result);
+    static void Kick(Peer peer, string room, int round, string distance) => peer.Send("kicked", "number", room, "distance", distance, "coins", "0", "stop_goal", "0", "round", round.ToString());
 
     static string Score(JsonNode kicked, string name) => kicked["roomUser"].AsArray().First(u => (string)u["name"] == name)["score"].ToString();
 
@@ -75,7 +16,7 @@ public class MatchTests
     static void Start(Game game, string room, params Peer[] peers)
     {
         foreach (var p in peers)
-            p.Send("ready", "number", room, "ready", "1");
+            p.Ready(room);
         game.WaitScreen("PlayerC/Ready [TextMesh]");
         game.Run("click StartBtn");
         peers[0].Wait("startgame");
@@ -88,7 +29,7 @@ public class MatchTests
         using var server = new Server();
         using var bob = new Peer(server, "bobby001");
         using var carol = new Peer(server, "carol001");
-        Sign(server, "alice001");
+        server.Sign("alice001");
         using var game = new Game(server);
         game.WaitScreen("LoginPannel");
         game.Run("type LoginPannel/ID alice001");
@@ -102,9 +43,8 @@ public class MatchTests
         game.WaitScreen("CreateBtn [Button] enabled");
         game.Run("click CreateBtn");
         string room = Regex.Match(game.WaitScreen("People [Text] \"1/5\""), "RoomID \\[Text\\] \"(\\d+)\"").Groups[1].Value;
-        bob.Send("joinRoom", "number", room, "privatePw", "");
-        bob.Wait("joinroomresult"); // bob in the second seat
-        carol.Send("joinRoom", "number", room, "privatePw", "");
+        bob.Join(room); // bob in the second seat
+        carol.Join(room);
         Start(game, room, bob, carol);
 
         // round 1: two taps send the codes, the server's values (not practice ones) kick the ball
@@ -119,16 +59,16 @@ public class MatchTests
         Assert.Contains("Pot [Text] \"150\"", s);
         // waiting for the others she practises (the countdown kicks a practice ball); their scores come in
         game.WaitLine("^power:\\d+\\.\\d", from);
-        bob.Kick(room, 1, "1000");
+        Kick(bob, room, 1, "1000");
         game.WaitScreen("Player2/Score [Text] \"1000\"");
-        carol.Kick(room, 1, "500");
+        Kick(carol, room, 1, "500");
         bob.Wait("kicked", k => Round(k, 1, true));
         // rounds 2 and 3: her countdown kicks; the others follow
         for (int r = 2; r <= 3; r++)
         {
             bob.Wait("kicked", k => Round(k, r, false) && Score(k, "alice001") != "0");
-            bob.Kick(room, r, r == 3 ? "1000000" : "1000");
-            carol.Kick(room, r, "500");
+            Kick(bob, room, r, r == 3 ? "1000000" : "1000");
+            Kick(carol, room, r, "500");
         }
         var over = bob.Wait("gameover");
         s = game.WaitScreen("Pot [Text] \"0\"");
@@ -150,8 +90,8 @@ public class MatchTests
         Start(game, room, bob, carol);
         for (int r = 1; r <= 3; r++)
         {
-            bob.Kick(room, r, "1000");
-            carol.Kick(room, r, "500");
+            Kick(bob, room, r, "1000");
+            Kick(carol, room, r, "500");
             bob.Wait("kicked", k => Round(k, r, true), 90);
         }
         // Leave: back in the lobby

@@ -1,13 +1,9 @@
-using System.Collections.Generic;
 using System.Net.Http;
 using System.Text.RegularExpressions;
 using Xunit;
 
 public class MenuTests
 {
-    static void Sign(Server server, string name, string referer = "") => new HttpClient().PostAsync("http://127.0.0.1:" + server.Port + "/api/user/sign",
-        new FormUrlEncodedContent(new Dictionary<string, string> { ["name"] = name, ["password"] = "password1", ["email"] = "a@b.com", ["referer_name"] = referer })).Result.EnsureSuccessStatusCode();
-
     static Game LogIn(Server server, string name)
     {
         var game = new Game(server);
@@ -31,7 +27,7 @@ public class MenuTests
     public void MainMenu()
     {
         using var server = new Server();
-        Sign(server, "boss@001");
+        server.Sign("boss@001");
         using var game = LogIn(server, "boss@001");
         foreach (var (button, panel) in new[] { ("GameListBtn", "GameListPannel"), ("ProfileBtn", "ProfilePannel") })
         {
@@ -46,9 +42,9 @@ public class MenuTests
     public void Profile()
     {
         using var server = new Server();
-        Sign(server, "top00001");
-        Sign(server, "boss0001", "top00001");
-        Sign(server, "kid00001", "boss0001");
+        server.Sign("top00001");
+        server.Sign("boss0001", "top00001");
+        server.Sign("kid00001", "boss0001");
         string data;
         using (var game = LogIn(server, "boss0001"))
         {
@@ -83,7 +79,7 @@ public class MenuTests
     public async System.Threading.Tasks.Task TopUp()
     {
         using var server = new Server();
-        Sign(server, "poor0001");
+        server.Sign("poor0001");
         using var game = LogIn(server, "poor0001");
         Open(game, "GameListBtn", "CreateRoomBtn");
         Open(game, "CreateRoomBtn", "CreateBtn");

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
 using System.Text.RegularExpressions;
@@ -11,8 +10,7 @@ public class PracticeTests
     {
         using var server = new Server();
         var http = new HttpClient { BaseAddress = new System.Uri("http://127.0.0.1:" + server.Port + "/api/") };
-        var form = new FormUrlEncodedContent(new Dictionary<string, string> { ["name"] = "kicker01", ["password"] = "password1", ["email"] = "a@b.com", ["referer_name"] = "" });
-        http.DefaultRequestHeaders.Add("token", Regex.Match(http.PostAsync("user/sign", form).Result.Content.ReadAsStringAsync().Result, "\"token\":\"(\\w+)\"").Groups[1].Value);
+        http.DefaultRequestHeaders.Add("token", (string)server.Sign("kicker01")["data"]["user"]["token"]);
         http.PostAsync("room/trainingFinished", null).Result.EnsureSuccessStatusCode(); // 2 plays left
         using var game = new Game(server);
         game.WaitScreen("LoginPannel");

@@ -8,13 +8,7 @@ namespace Cinemachine
     {
         public enum Style
         {
-            Cut,
             EaseInOut,
-            EaseIn,
-            EaseOut,
-            HardIn,
-            HardOut,
-            Linear,
         }
 
         public Style m_Style;

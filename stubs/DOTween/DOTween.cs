@@ -18,29 +18,16 @@ namespace DG.Tweening
     {
         /// <summary>The shortest way to each end angle.</summary>
         Fast,
-        /// <summary>Euler angles straight to the end values, beyond 360 if asked.</summary>
-        FastBeyond360,
     }
 
     public enum Ease
     {
         Unset,
         Linear,
-        InSine,
-        OutSine,
-        InOutSine,
-        InQuad,
         OutQuad,
-        InOutQuad,
-        InCubic,
         OutCubic,
-        InOutCubic,
-        InBack,
         OutBack,
-        InOutBack,
-        InBounce,
         OutBounce,
-        InOutBounce,
     }
 
     public static class DOTween
@@ -85,69 +72,23 @@ namespace DG.Tweening
             return n;
         }
 
-        public static int Kill(object targetOrId, bool complete = false)
-        {
-            return ForTarget(targetOrId, t => t.Kill(complete));
-        }
-
-        public static int KillAll(bool complete = false)
-        {
-            return ForTarget(null, t => t.Kill(complete));
-        }
-
         public static int Pause(object targetOrId)
         {
             return ForTarget(targetOrId, t => t.DoPause());
-        }
-
-        public static int Play(object targetOrId)
-        {
-            return ForTarget(targetOrId, t => t.DoPlay());
-        }
-
-        public static int Restart(object targetOrId, bool includeDelay = true)
-        {
-            return ForTarget(targetOrId, t => t.Restart(includeDelay));
-        }
-
-        public static int PlayForward(object targetOrId)
-        {
-            return ForTarget(targetOrId, t => t.PlayForward());
-        }
-
-        public static int PlayBackwards(object targetOrId)
-        {
-            return ForTarget(targetOrId, t => t.PlayBackwards());
         }
 
         /// <summary>The eased fraction at time over duration (Penner's equations, as DOTween uses them).</summary>
         internal static float Evaluate(Ease ease, float time, float duration, float overshoot = 1.70158f)
         {
             float t = duration > 0f ? Mathf.Clamp01(time / duration) : 1f;
-            const float halfPi = Mathf.PI / 2f;
             switch (ease)
             {
                 case Ease.Linear: return t;
-                case Ease.InSine: return 1f - Mathf.Cos(t * halfPi);
-                case Ease.OutSine: return Mathf.Sin(t * halfPi);
-                case Ease.InOutSine: return -0.5f * (Mathf.Cos(Mathf.PI * t) - 1f);
-                case Ease.InQuad: return t * t;
                 case Ease.Unset:
                 case Ease.OutQuad: return -t * (t - 2f);
-                case Ease.InOutQuad: return t < 0.5f ? 2f * t * t : -2f * t * t + 4f * t - 1f;
-                case Ease.InCubic: return t * t * t;
                 case Ease.OutCubic: t -= 1f; return t * t * t + 1f;
-                case Ease.InOutCubic: return t < 0.5f ? 4f * t * t * t : (t - 1f) * (2f * t - 2f) * (2f * t - 2f) + 1f;
-                case Ease.InBack: return t * t * ((overshoot + 1f) * t - overshoot);
                 case Ease.OutBack: t -= 1f; return t * t * ((overshoot + 1f) * t + overshoot) + 1f;
-                case Ease.InOutBack:
-                    float s = overshoot * 1.525f;
-                    return t < 0.5f
-                        ? 0.5f * (4f * t * t * ((s + 1f) * 2f * t - s))
-                        : 0.5f * ((2f * t - 2f) * (2f * t - 2f) * ((s + 1f) * (2f * t - 2f) + s) + 2f);
-                case Ease.InBounce: return 1f - Bounce(1f - t);
                 case Ease.OutBounce: return Bounce(t);
-                case Ease.InOutBounce: return t < 0.5f ? 0.5f * (1f - Bounce(1f - 2f * t)) : 0.5f * Bounce(2f * t - 1f) + 0.5f;
                 default: return t;
             }
         }
@@ -189,8 +130,6 @@ namespace DG.Tweening
         internal bool creationLocked;
         internal float elapsedDelay;
         internal float position;     // 0 .. duration * loops
-        internal TweenCallback onComplete;
-        internal TweenCallback onUpdate;
         internal TweenCallback onKill;
 
         internal Tween()
@@ -201,21 +140,6 @@ namespace DG.Tweening
         public bool IsActive()
         {
             return active;
-        }
-
-        public bool IsPlaying()
-        {
-            return active && isPlaying;
-        }
-
-        public bool IsComplete()
-        {
-            return loops > 0 && position >= duration * loops;
-        }
-
-        public float Duration(bool includeLoops = true)
-        {
-            return includeLoops ? (loops < 0 ? float.PositiveInfinity : duration * loops) : duration;
         }
 
         float FullDuration
@@ -245,11 +169,11 @@ namespace DG.Tweening
                     return;
                 deltaTime = elapsedDelay - delay;
             }
-            Goto(position + (isBackwards ? -deltaTime : deltaTime), true);
+            Goto(position + (isBackwards ? -deltaTime : deltaTime));
         }
 
         /// <summary>Moves to a place on the timeline and sets the target; at either end the tween stops (and completes going forward).</summary>
-        internal void Goto(float to, bool callbacks)
+        internal void Goto(float to)
         {
             creationLocked = true;
             if (!startedUp)
@@ -259,13 +183,9 @@ namespace DG.Tweening
             }
             position = Mathf.Clamp(to, 0f, FullDuration);
             Apply(Eased());
-            if (callbacks)
-                onUpdate?.Invoke();
             if (!isBackwards && position >= FullDuration)
             {
                 isPlaying = false;
-                if (callbacks)
-                    onComplete?.Invoke();
                 if (autoKill)
                     Kill(false);
             }
@@ -298,7 +218,7 @@ namespace DG.Tweening
             if (complete && loops > 0)
             {
                 isBackwards = false;
-                Goto(FullDuration, true);
+                Goto(FullDuration);
             }
             active = false;
             onKill?.Invoke();
@@ -337,27 +257,8 @@ namespace DG.Tweening
                 return;
             isBackwards = false;
             elapsedDelay = includeDelay ? 0f : delay;
-            Goto(0f, false);
+            Goto(0f);
             isPlaying = true;
-        }
-
-        public void Rewind()
-        {
-            if (!active)
-                return;
-            isBackwards = false;
-            elapsedDelay = 0f;
-            Goto(0f, false);
-            isPlaying = false;
-        }
-
-        public void Complete()
-        {
-            if (active && loops > 0)
-            {
-                isBackwards = false;
-                Goto(FullDuration, true);
-            }
         }
     }
 
@@ -464,18 +365,6 @@ namespace DG.Tweening
             return t;
         }
 
-        public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween
-        {
-            t.onComplete = action;
-            return t;
-        }
-
-        public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween
-        {
-            t.onUpdate = action;
-            return t;
-        }
-
         public static T OnKill<T>(this T t, TweenCallback action) where T : Tween
         {
             t.onKill = action;
@@ -552,16 +441,6 @@ namespace DG.Tweening
             return DOScale(target, new Vector3(endValue, endValue, endValue), duration);
         }
 
-        public static TweenerCore<Vector3> DOMove(this Transform target, Vector3 endValue, float duration, bool snapping = false)
-        {
-            return V3(target, () => target.position, v => target.position = v, endValue, duration);
-        }
-
-        public static TweenerCore<Vector3> DOLocalMove(this Transform target, Vector3 endValue, float duration, bool snapping = false)
-        {
-            return V3(target, () => target.localPosition, v => target.localPosition = v, endValue, duration);
-        }
-
         public static TweenerCore<float> DOLocalMoveX(this Transform target, float endValue, float duration, bool snapping = false)
         {
             return Float(target, () => target.localPosition.x, x =>
@@ -586,12 +465,6 @@ namespace DG.Tweening
                 mode == RotateMode.Fast ? ShortestAngles : null);
         }
 
-        public static TweenerCore<Vector3> DORotate(this Transform target, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast)
-        {
-            return V3(target, () => target.eulerAngles, v => target.rotation = Quaternion.Euler(v), endValue, duration,
-                mode == RotateMode.Fast ? ShortestAngles : null);
-        }
-
         public static TweenerCore<float> DOFade(this CanvasGroup target, float endValue, float duration)
         {
             return Float(target, () => target.alpha, a => target.alpha = a, endValue, duration);
@@ -610,21 +483,6 @@ namespace DG.Tweening
         public static int DOPause(this Component target)
         {
             return DOTween.Pause(target);
-        }
-
-        public static int DOPlay(this Component target)
-        {
-            return DOTween.Play(target);
-        }
-
-        public static int DORestart(this Component target, bool includeDelay = true)
-        {
-            return DOTween.Restart(target, includeDelay);
-        }
-
-        public static int DOKill(this Component target, bool complete = false)
-        {
-            return DOTween.Kill(target, complete);
         }
     }
 }

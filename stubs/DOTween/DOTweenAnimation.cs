@@ -1,6 +1,5 @@
 // Stand-in of DOTween Pro's DOTweenAnimation (a tween set up in the inspector) for running the game's scripts outside Unity.
 using UnityEngine;
-using UnityEngine.UI;
 
 namespace DG.Tweening
 {
@@ -9,16 +8,12 @@ namespace DG.Tweening
         public enum AnimationType
         {
             None,
-            Move,
-            LocalMove,
-            Rotate,
             LocalRotate,
             Scale,
-            Fade,
         }
 
         public AnimationType animationType = AnimationType.None;
-        /// <summary>What is tweened; null means this object's Transform (or its CanvasGroup or Graphic for Fade).</summary>
+        /// <summary>What is tweened; null means this object's Transform.</summary>
         public Component target;
         public float delay;
         public float duration = 1f;
@@ -31,7 +26,6 @@ namespace DG.Tweening
         public bool autoKill = true;
         public bool isActive = true;
         public bool isValid = true;
-        public float endValueFloat;
         public Vector3 endValueV3;
         public RotateMode optionalRotationMode = RotateMode.Fast;
 
@@ -56,19 +50,8 @@ namespace DG.Tweening
             Transform t = target != null ? target.transform : transform;
             switch (animationType)
             {
-                case AnimationType.Move: tween = t.DOMove(endValueV3, duration); break;
-                case AnimationType.LocalMove: tween = t.DOLocalMove(endValueV3, duration); break;
-                case AnimationType.Rotate: tween = t.DORotate(endValueV3, duration, optionalRotationMode); break;
                 case AnimationType.LocalRotate: tween = t.DOLocalRotate(endValueV3, duration, optionalRotationMode); break;
                 case AnimationType.Scale: tween = t.DOScale(endValueV3, duration); break;
-                case AnimationType.Fade:
-                    CanvasGroup group = target as CanvasGroup ?? (target == null ? GetComponent<CanvasGroup>() : null);
-                    Graphic graphic = target as Graphic ?? (target == null ? GetComponent<Graphic>() : null);
-                    if (group != null)
-                        tween = group.DOFade(endValueFloat, duration);
-                    else if (graphic != null)
-                        tween = graphic.DOFade(endValueFloat, duration);
-                    break;
             }
             if (tween == null)
                 return;
@@ -84,11 +67,6 @@ namespace DG.Tweening
                 tween.Play();
             else
                 tween.Pause();
-        }
-
-        public void DOPlay()
-        {
-            tween?.Play();
         }
 
         public void DOPause()
@@ -117,22 +95,6 @@ namespace DG.Tweening
         public void DOPlayBackwards()
         {
             tween?.PlayBackwards();
-        }
-
-        public void DORewind()
-        {
-            tween?.Rewind();
-        }
-
-        public void DOComplete()
-        {
-            tween?.Complete();
-        }
-
-        public void DOKill()
-        {
-            tween?.Kill();
-            tween = null;
         }
     }
 }

@@ -11,7 +11,7 @@ namespace PathologicalGames
     }
 
     /// <summary>The pools by name; a SpawnPool adds itself when it wakes and removes itself when destroyed.</summary>
-    public class SpawnPoolsDict : IEnumerable<KeyValuePair<string, SpawnPool>>
+    public class SpawnPoolsDict
     {
         readonly Dictionary<string, SpawnPool> _pools = new Dictionary<string, SpawnPool>();
 
@@ -32,12 +32,6 @@ namespace PathologicalGames
             }
             Object.Destroy(pool.gameObject);
             return true;
-        }
-
-        public void DestroyAll()
-        {
-            foreach (SpawnPool pool in new List<SpawnPool>(_pools.Values))
-                Object.Destroy(pool.gameObject);
         }
 
         internal void Add(SpawnPool pool)
@@ -61,11 +55,6 @@ namespace PathologicalGames
             return _pools.ContainsKey(poolName);
         }
 
-        public bool TryGetValue(string poolName, out SpawnPool spawnPool)
-        {
-            return _pools.TryGetValue(poolName, out spawnPool);
-        }
-
         public SpawnPool this[string poolName]
         {
             get
@@ -74,26 +63,6 @@ namespace PathologicalGames
                     throw new KeyNotFoundException(string.Format("A Pool with the name '{0}' not found. \nPools={1}", poolName, string.Join(", ", _pools.Keys)));
                 return pool;
             }
-        }
-
-        public int Count
-        {
-            get { return _pools.Count; }
-        }
-
-        public ICollection<string> Keys
-        {
-            get { return _pools.Keys; }
-        }
-
-        public IEnumerator<KeyValuePair<string, SpawnPool>> GetEnumerator()
-        {
-            return _pools.GetEnumerator();
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return GetEnumerator();
         }
     }
 
@@ -119,22 +88,6 @@ namespace PathologicalGames
                 if (value && group != null)
                     DontDestroyOnLoad(group.gameObject);
             }
-        }
-
-        public Dictionary<string, PrefabPool> prefabPools
-        {
-            get
-            {
-                var byName = new Dictionary<string, PrefabPool>();
-                foreach (PrefabPool p in _prefabPools)
-                    byName[p.prefabGO.name] = p;
-                return byName;
-            }
-        }
-
-        public int Count
-        {
-            get { return _spawned.Count; }
         }
 
         void Awake()
@@ -208,11 +161,6 @@ namespace PathologicalGames
             return Spawn(prefab, Vector3.zero, Quaternion.identity, null);
         }
 
-        public Transform Spawn(Transform prefab, Vector3 pos, Quaternion rot)
-        {
-            return Spawn(prefab, pos, rot, null);
-        }
-
         /// <summary>A despawned instance made active again (or a new one), at pos and rot, under parent or the pool's group.</summary>
         public Transform Spawn(Transform prefab, Vector3 pos, Quaternion rot, Transform parent)
         {
@@ -261,19 +209,6 @@ namespace PathologicalGames
             Despawn(instance);
         }
 
-        public void Despawn(Transform instance, float seconds)
-        {
-            StartCoroutine(DespawnLater(instance, seconds));
-        }
-
-        IEnumerator DespawnLater(Transform instance, float seconds)
-        {
-            GameObject go = instance.gameObject;
-            yield return new WaitForSeconds(seconds);
-            if (instance != null && go.activeInHierarchy && IsSpawned(instance))
-                Despawn(instance);
-        }
-
         public void DespawnAll()
         {
             foreach (Transform instance in new List<Transform>(_spawned))
@@ -294,10 +229,6 @@ namespace PathologicalGames
         public bool preloadTime;
         public float preloadDelay;
         public SpawnPool spawnPool;
-
-        public PrefabPool()
-        {
-        }
 
         public PrefabPool(Transform prefab)
         {

@@ -5,10 +5,6 @@ namespace UnityEngine
 {
     public class AnimationClip : Object
     {
-        public AnimationClip()
-        {
-        }
-
         /// <summary>A placeholder clip of that name and length in seconds (Unity computes the length from the curves).</summary>
         public AnimationClip(string name, float length)
         {
@@ -17,7 +13,6 @@ namespace UnityEngine
         }
 
         public float length { get; private set; }
-        public float frameRate = 60f;
     }
 
     public class RuntimeAnimatorController : Object
@@ -31,11 +26,6 @@ namespace UnityEngine
         {
             _clips = clips ?? new AnimationClip[0];
             this.behaviours = behaviours ?? new StateMachineBehaviour[0];
-        }
-
-        public AnimationClip[] animationClips
-        {
-            get { return (AnimationClip[])_clips.Clone(); }
         }
 
         internal AnimationClip DefaultState
@@ -71,34 +61,9 @@ namespace UnityEngine
 
     public struct AnimatorStateInfo
     {
-        internal AnimationClip clip;
-        internal float speedValue;
-
         public int shortNameHash { get; internal set; }
         public int fullPathHash { get; internal set; }
         public float normalizedTime { get; internal set; }
-
-        public float length
-        {
-            get { return clip != null ? clip.length : 0f; }
-        }
-
-        public float speed
-        {
-            get { return speedValue; }
-        }
-
-        public bool loop
-        {
-            get { return false; }
-        }
-
-        /// <summary>True for the state's name or its full path ("Base Layer.name").</summary>
-        public bool IsName(string name)
-        {
-            int h = Animator.StringToHash(name);
-            return h == shortNameHash || h == fullPathHash;
-        }
     }
 
     public struct AnimatorClipInfo
@@ -109,11 +74,6 @@ namespace UnityEngine
         {
             get { return _clip; }
         }
-
-        public float weight
-        {
-            get { return _clip != null ? 1f : 0f; }
-        }
     }
 
     public class Animator : Behaviour
@@ -121,9 +81,6 @@ namespace UnityEngine
         static readonly List<Animator> _all = new List<Animator>();
         static bool _hooked;
 
-        readonly Dictionary<int, float> _floats = new Dictionary<int, float>();
-        readonly Dictionary<int, int> _ints = new Dictionary<int, int>();
-        readonly Dictionary<int, bool> _bools = new Dictionary<int, bool>();
         readonly HashSet<int> _triggers = new HashSet<int>();
 
         RuntimeAnimatorController _controller;
@@ -155,11 +112,6 @@ namespace UnityEngine
                 _entered = false;
                 _triggers.Clear();
             }
-        }
-
-        public int layerCount
-        {
-            get { return 1; }
         }
 
         /// <summary>Unity's hash of a state or parameter name (CRC-32 of its UTF-8 bytes).</summary>
@@ -204,57 +156,6 @@ namespace UnityEngine
             _triggers.Add(id);
         }
 
-        public void ResetTrigger(string name)
-        {
-            _triggers.Remove(StringToHash(name));
-        }
-
-        public void SetBool(string name, bool value)
-        {
-            _bools[StringToHash(name)] = value;
-        }
-
-        public bool GetBool(string name)
-        {
-            return _bools.TryGetValue(StringToHash(name), out bool v) && v;
-        }
-
-        public void SetFloat(string name, float value)
-        {
-            _floats[StringToHash(name)] = value;
-        }
-
-        public float GetFloat(string name)
-        {
-            return _floats.TryGetValue(StringToHash(name), out float v) ? v : 0f;
-        }
-
-        public void SetInteger(string name, int value)
-        {
-            _ints[StringToHash(name)] = value;
-        }
-
-        public int GetInteger(string name)
-        {
-            return _ints.TryGetValue(StringToHash(name), out int v) ? v : 0;
-        }
-
-        public bool IsInTransition(int layerIndex)
-        {
-            return false;
-        }
-
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
-        {
-            return Info(_state, _normalizedTime);
-        }
-
-        /// <summary>No transitions take time here, so there is never a next state.</summary>
-        public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex)
-        {
-            return default(AnimatorStateInfo);
-        }
-
         public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex)
         {
             return _state == null ? new AnimatorClipInfo[0] : new[] { new AnimatorClipInfo { _clip = _state } };
@@ -265,40 +166,12 @@ namespace UnityEngine
             return new AnimatorClipInfo[0];
         }
 
-        public T GetBehaviour<T>() where T : StateMachineBehaviour
-        {
-            if (_controller == null)
-                return null;
-            foreach (StateMachineBehaviour b in _controller.behaviours)
-            {
-                if (b is T t)
-                    return t;
-            }
-            return null;
-        }
-
-        public T[] GetBehaviours<T>() where T : StateMachineBehaviour
-        {
-            var found = new List<T>();
-            if (_controller != null)
-            {
-                foreach (StateMachineBehaviour b in _controller.behaviours)
-                {
-                    if (b is T t)
-                        found.Add(t);
-                }
-            }
-            return found.ToArray();
-        }
-
         AnimatorStateInfo Info(AnimationClip clip, float normalizedTime)
         {
             if (clip == null)
                 return default(AnimatorStateInfo);
             return new AnimatorStateInfo
             {
-                clip = clip,
-                speedValue = 1f,
                 shortNameHash = StringToHash(clip.name),
                 fullPathHash = StringToHash("Base Layer." + clip.name),
                 normalizedTime = normalizedTime,

@@ -64,8 +64,6 @@ namespace UnityEngine
     {
         public static void Log(object message) => Write(null, message);
 
-        public static void LogFormat(string format, params object[] args) => Write(null, string.Format(format, args));
-
         public static void LogWarning(object message) => Write("Warning: ", message);
 
         public static void LogError(object message) => Write("Error: ", message);

@@ -27,7 +27,6 @@ namespace UnityEngine
     {
         float _volume = 1f;
         bool _playing;
-        bool _paused;
         float _time;
         float _lastClock;
 
@@ -36,7 +35,6 @@ namespace UnityEngine
         public bool mute;
         public bool playOnAwake = true;
         public float pitch = 1f;
-        public AudioMixerGroup outputAudioMixerGroup;
 
         /// <summary>The last clip given to PlayOneShot (nothing is heard).</summary>
         public AudioClip lastOneShot { get; private set; }
@@ -47,43 +45,23 @@ namespace UnityEngine
             set { _volume = Mathf.Clamp01(value); }
         }
 
-        /// <summary>Seconds into the clip, advancing with unscaled time while playing.</summary>
-        public float time
-        {
-            get { Advance(); return _time; }
-            set { Advance(); _time = Mathf.Max(0f, value); }
-        }
-
-        /// <summary>True from Play until the clip's length has passed (always while looping), unless stopped or paused.</summary>
+        /// <summary>True from Play until the clip's length has passed (always while looping), unless stopped.</summary>
         public bool isPlaying
         {
-            get { Advance(); return _playing && !_paused; }
+            get { Advance(); return _playing; }
         }
 
         public void Play()
         {
             _playing = clip != null;
-            _paused = false;
             _time = 0f;
             _lastClock = Time.unscaledTime;
         }
 
         public void Stop()
         {
-            _playing = _paused = false;
+            _playing = false;
             _time = 0f;
-        }
-
-        public void Pause()
-        {
-            Advance();
-            _paused = true;
-        }
-
-        public void UnPause()
-        {
-            Advance();
-            _paused = false;
         }
 
         public void PlayOneShot(AudioClip clip, float volumeScale = 1f)
@@ -99,7 +77,7 @@ namespace UnityEngine
         void Advance()
         {
             float now = Time.unscaledTime;
-            if (_playing && !_paused)
+            if (_playing)
             {
                 _time += (now - _lastClock) * Mathf.Abs(pitch);
                 if (clip == null || clip.length <= 0f)
@@ -148,22 +126,6 @@ namespace UnityEngine.Audio
         public bool GetFloat(string name, out float value)
         {
             return _values.TryGetValue(name, out value);
-        }
-
-        public bool ClearFloat(string name)
-        {
-            return _values.Remove(name);
-        }
-    }
-
-    public class AudioMixerGroup : Object
-    {
-        public AudioMixer audioMixer { get; private set; }
-
-        public AudioMixerGroup(AudioMixer audioMixer, string name)
-        {
-            this.audioMixer = audioMixer;
-            this.name = name;
         }
     }
 }

@@ -1,5 +1,4 @@
 // Stand-in of Unity's UnityEngine.Component and Behaviour for running the game's scripts outside Unity.
-using System;
 
 namespace UnityEngine
 {
@@ -37,30 +36,15 @@ namespace UnityEngine
             }
         }
 
-        public bool CompareTag(string tag) => _gameObject.CompareTag(tag);
-
         public T GetComponent<T>() => _gameObject.GetComponent<T>();
-
-        public Component GetComponent(Type type) => _gameObject.GetComponent(type);
 
         public T[] GetComponents<T>() => _gameObject.GetComponents<T>();
 
         public T GetComponentInChildren<T>(bool includeInactive = false) => _gameObject.GetComponentInChildren<T>(includeInactive);
 
-        public Component GetComponentInChildren(Type type, bool includeInactive = false) => _gameObject.GetComponentInChildren(type, includeInactive);
-
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => _gameObject.GetComponentsInChildren<T>(includeInactive);
 
         public T GetComponentInParent<T>() => _gameObject.GetComponentInParent<T>();
-
-        public Component GetComponentInParent(Type type) => _gameObject.GetComponentInParent(type);
-
-        public void SendMessage(string methodName, SendMessageOptions options) => _gameObject.SendMessage(methodName, null, options);
-
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            _gameObject.SendMessage(methodName, value, options);
-        }
     }
 
     public class Behaviour : Component

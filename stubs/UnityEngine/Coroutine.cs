@@ -66,48 +66,6 @@ namespace UnityEngine
         public override bool keepWaiting => !_predicate();
     }
 
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        private readonly Func<bool> _predicate;
-
-        public WaitWhile(Func<bool> predicate)
-        {
-            _predicate = predicate;
-        }
-
-        public override bool keepWaiting => _predicate();
-    }
-
-    // Real (unscaled) seconds, counted from the first time it is waited on.
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        private double _until = -1;
-
-        public WaitForSecondsRealtime(float time)
-        {
-            waitTime = time;
-        }
-
-        public float waitTime { get; set; }
-
-        public override bool keepWaiting
-        {
-            get
-            {
-                if (_until < 0)
-                {
-                    _until = Time.UnscaledNow + waitTime;
-                }
-                if (Time.UnscaledNow < _until)
-                {
-                    return true;
-                }
-                _until = -1;
-                return false;
-            }
-        }
-    }
-
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; private set; }
@@ -223,17 +181,6 @@ namespace StandIn
             if (c != null && c.Owner == owner)
             {
                 c.Done = true;
-            }
-        }
-
-        internal static void Stop(MonoBehaviour owner, IEnumerator routine)
-        {
-            foreach (Coroutine c in _running)
-            {
-                if (c.Owner == owner && c.Routine == routine)
-                {
-                    c.Done = true;
-                }
             }
         }
 

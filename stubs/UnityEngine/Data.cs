@@ -367,7 +367,7 @@ namespace UnityEngine
         }
     }
 
-    // A registered prefab (StandIn.Prefabs.Register), or a ScriptableObject filled from <StandIn.Assets.Root>/<path>.json.
+    // A ScriptableObject filled from <StandIn.Assets.Root>/<path>.json.
     public static class Resources
     {
         private static readonly Dictionary<(string, Type), Object> _loaded = new Dictionary<(string, Type), Object>();
@@ -376,15 +376,6 @@ namespace UnityEngine
 
         public static Object Load(string path, Type systemTypeInstance)
         {
-            GameObject prefab = StandIn.Prefabs.Registered(path);
-            if (prefab != null)
-            {
-                if (systemTypeInstance.IsInstanceOfType(prefab))
-                {
-                    return prefab;
-                }
-                return typeof(Component).IsAssignableFrom(systemTypeInstance) ? prefab.GetComponent(systemTypeInstance) : null;
-            }
             if (!typeof(ScriptableObject).IsAssignableFrom(systemTypeInstance) || systemTypeInstance.IsAbstract)
             {
                 return null;

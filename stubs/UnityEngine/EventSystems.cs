@@ -5,11 +5,9 @@ namespace UnityEngine.EventSystems
 {
     public abstract class UIBehaviour : MonoBehaviour
     {
-        protected virtual void Awake() { }
         protected virtual void OnEnable() { }
         protected virtual void Start() { }
         protected virtual void OnDisable() { }
-        protected virtual void OnDestroy() { }
 
         public virtual bool IsActive()
         {
@@ -39,11 +37,6 @@ namespace UnityEngine.EventSystems
         }
 
         /// <summary>True while the pointer (a touch of that finger, or the mouse for -1) is over a UI element.</summary>
-        public bool IsPointerOverGameObject()
-        {
-            return IsPointerOverGameObject(-1);
-        }
-
         public bool IsPointerOverGameObject(int pointerId)
         {
             return Input.PointerOverUI(pointerId);

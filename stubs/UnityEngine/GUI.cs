@@ -7,10 +7,6 @@ namespace UnityEngine
     {
         public string text;
 
-        public GUIContent()
-        {
-        }
-
         public GUIContent(string text)
         {
             this.text = text;

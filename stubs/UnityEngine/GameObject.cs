@@ -28,10 +28,6 @@ namespace UnityEngine
         internal Func<GameObject> _prefabBuild;
         private string _tag = "Untagged";
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name)
         {
             _name = name ?? string.Empty;
@@ -68,8 +64,6 @@ namespace UnityEngine
             set => _tag = value ?? "Untagged";
         }
 
-        public bool CompareTag(string tag) => _tag == tag;
-
         public bool activeSelf => _activeSelf;
 
         public bool activeInHierarchy
@@ -86,8 +80,6 @@ namespace UnityEngine
                 return true;
             }
         }
-
-        public Scene scene => new Scene(_transform.root._gameObject._scene);
 
         public void SetActive(bool value)
         {
@@ -119,7 +111,7 @@ namespace UnityEngine
             }
             foreach (RequireComponent require in componentType.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                foreach (Type required in new[] { require.m_Type0, require.m_Type1, require.m_Type2 })
+                foreach (Type required in new[] { require.m_Type0, require.m_Type1 })
                 {
                     if (required != null && GetComponent(required) == null)
                     {

@@ -16,15 +16,8 @@ namespace UnityEngine
     public enum KeyCode
     {
         None = 0,
-        Backspace = 8,
-        Tab = 9,
-        Return = 13,
         Escape = 27,
-        Space = 32,
-        UpArrow = 273,
-        DownArrow = 274,
-        RightArrow = 275,
-        LeftArrow = 276
+        Space = 32
     }
 
     public struct Touch
@@ -45,13 +38,11 @@ namespace UnityEngine
         private static readonly List<(TouchPhase phase, Vector2 position, bool overUI)> _pendingTouches = new List<(TouchPhase, Vector2, bool)>();
         private static readonly List<KeyCode> _pendingKeys = new List<KeyCode>();
         private static readonly List<Action> _afterInput = new List<Action>();
-        private static readonly HashSet<KeyCode> _held = new HashSet<KeyCode>();
         private static readonly HashSet<KeyCode> _down = new HashSet<KeyCode>();
         private static readonly HashSet<KeyCode> _up = new HashSet<KeyCode>();
         private static Touch _touch;
         private static bool _hasTouch;
         private static bool _touchOverUI;
-        private static bool _mouseHeld;
         private static bool _mouseDown;
         private static bool _mouseUp;
         private static Vector3 _mousePosition;
@@ -72,13 +63,9 @@ namespace UnityEngine
             return _touch;
         }
 
-        public static bool GetKey(KeyCode key) => _held.Contains(key);
-
         public static bool GetKeyDown(KeyCode key) => _down.Contains(key);
 
         public static bool GetKeyUp(KeyCode key) => _up.Contains(key);
-
-        public static bool GetMouseButton(int button) => button == 0 && _mouseHeld;
 
         public static bool GetMouseButtonDown(int button) => button == 0 && _mouseDown;
 
@@ -114,14 +101,12 @@ namespace UnityEngine
             _up.Clear();
             foreach (KeyCode key in _down)
             {
-                _held.Remove(key);
                 _up.Add(key);
             }
             _down.Clear();
             foreach (KeyCode key in _pendingKeys)
             {
                 _down.Add(key);
-                _held.Add(key);
             }
             _pendingKeys.Clear();
 
@@ -144,7 +129,7 @@ namespace UnityEngine
                 {
                     _touch = new Touch { fingerId = 0, position = position, phase = TouchPhase.Began };
                     _hasTouch = true;
-                    _mouseHeld = _mouseDown = true;
+                    _mouseDown = true;
                 }
                 else if (_hasTouch)
                 {
@@ -153,7 +138,6 @@ namespace UnityEngine
                     _touch.phase = phase;
                     if (phase == TouchPhase.Ended || phase == TouchPhase.Canceled)
                     {
-                        _mouseHeld = false;
                         _mouseUp = true;
                     }
                 }

@@ -32,8 +32,6 @@ namespace UnityEngine
 
         public void StopCoroutine(Coroutine routine) => StandIn.Scheduler.Stop(this, routine);
 
-        public void StopCoroutine(IEnumerator routine) => StandIn.Scheduler.Stop(this, routine);
-
         public void StopAllCoroutines() => StandIn.Scheduler.StopCoroutines(this);
 
         // Calls the (private or public) method by name after time seconds of scaled time.

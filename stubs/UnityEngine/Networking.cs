@@ -19,11 +19,6 @@ namespace UnityEngine
             _fields.Add(new KeyValuePair<string, string>(fieldName, value ?? string.Empty));
         }
 
-        public void AddField(string fieldName, int i)
-        {
-            AddField(fieldName, i.ToString());
-        }
-
         /// <summary>The fields URL-encoded as "name=value&amp;..." in UTF-8.</summary>
         public byte[] data
         {
@@ -51,21 +46,6 @@ namespace UnityEngine
     {
         readonly Networking.HttpJob _job;
 
-        public WWW(string url)
-            : this(url, null, null)
-        {
-        }
-
-        public WWW(string url, WWWForm form)
-            : this(url, form.data, form.headers)
-        {
-        }
-
-        public WWW(string url, byte[] postData)
-            : this(url, postData, null)
-        {
-        }
-
         /// <summary>A GET without post data, else a POST; the request starts at once.</summary>
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
@@ -83,11 +63,6 @@ namespace UnityEngine
         public override bool keepWaiting
         {
             get { return !_job.done; }
-        }
-
-        public float progress
-        {
-            get { return _job.done ? 1f : 0f; }
         }
 
         public byte[] bytes
@@ -111,11 +86,6 @@ namespace UnityEngine
                     return _job.error;
                 return _job.code >= 400 ? _job.code + " " + _job.reason : null;
             }
-        }
-
-        public Dictionary<string, string> responseHeaders
-        {
-            get { return _job.done ? new Dictionary<string, string>(_job.responseHeaders) : new Dictionary<string, string>(); }
         }
 
         public void Dispose()
@@ -143,7 +113,6 @@ namespace UnityEngine.Networking
         public byte[] body;
         public string error;
         public bool networkError;
-        public Dictionary<string, string> responseHeaders = new Dictionary<string, string>();
         public Action onDone;
 
         public static HttpJob Start(string method, string url, byte[] content, IDictionary<string, string> headers, int timeoutSeconds)
@@ -204,10 +173,6 @@ namespace UnityEngine.Networking
                 {
                     code = (long)response.StatusCode;
                     reason = response.ReasonPhrase;
-                    foreach (var h in response.Headers)
-                        responseHeaders[h.Key] = string.Join(", ", h.Value);
-                    foreach (var h in response.Content.Headers)
-                        responseHeaders[h.Key] = string.Join(", ", h.Value);
                     body = await response.Content.ReadAsByteArrayAsync(_cancel.Token);
                 }
             }
@@ -267,11 +232,6 @@ namespace UnityEngine.Networking
     {
         internal byte[] _data;
 
-        public byte[] data
-        {
-            get { return _data; }
-        }
-
         public string text
         {
             get { return _data != null ? Encoding.UTF8.GetString(_data) : null; }
@@ -308,10 +268,7 @@ namespace UnityEngine.Networking
 
     public class UnityWebRequest : IDisposable
     {
-        public const string kHttpVerbGET = "GET";
-        public const string kHttpVerbPOST = "POST";
         public const string kHttpVerbPUT = "PUT";
-        public const string kHttpVerbDELETE = "DELETE";
 
         public enum Result
         {
@@ -319,7 +276,6 @@ namespace UnityEngine.Networking
             Success,
             ConnectionError,
             ProtocolError,
-            DataProcessingError,
         }
 
         readonly Dictionary<string, string> _headers = new Dictionary<string, string>();
@@ -332,17 +288,6 @@ namespace UnityEngine.Networking
         public int timeout;
         public DownloadHandler downloadHandler;
         public UploadHandler uploadHandler;
-
-        public UnityWebRequest()
-        {
-            method = kHttpVerbGET;
-        }
-
-        public UnityWebRequest(string url)
-            : this()
-        {
-            this.url = url;
-        }
 
         public UnityWebRequest(string url, string method)
         {
@@ -357,55 +302,14 @@ namespace UnityEngine.Networking
             this.uploadHandler = uploadHandler;
         }
 
-        public static UnityWebRequest Get(string uri)
-        {
-            return new UnityWebRequest(uri, kHttpVerbGET, new DownloadHandlerBuffer(), null);
-        }
-
-        public static UnityWebRequest Post(string uri, WWWForm formData)
-        {
-            var upload = new UploadHandlerRaw(formData.data) { contentType = "application/x-www-form-urlencoded" };
-            return new UnityWebRequest(uri, kHttpVerbPOST, new DownloadHandlerBuffer(), upload);
-        }
-
-        /// <summary>Posts the string URL-encoded as a form body, as Unity does.</summary>
-        public static UnityWebRequest Post(string uri, string postData)
-        {
-            byte[] body = Encoding.UTF8.GetBytes(WebUtility.UrlEncode(postData ?? string.Empty));
-            var upload = new UploadHandlerRaw(body) { contentType = "application/x-www-form-urlencoded" };
-            return new UnityWebRequest(uri, kHttpVerbPOST, new DownloadHandlerBuffer(), upload);
-        }
-
         public static UnityWebRequest Put(string uri, byte[] bodyData)
         {
             return new UnityWebRequest(uri, kHttpVerbPUT, new DownloadHandlerBuffer(), new UploadHandlerRaw(bodyData));
         }
 
-        public static UnityWebRequest Put(string uri, string bodyData)
-        {
-            return Put(uri, Encoding.UTF8.GetBytes(bodyData ?? string.Empty));
-        }
-
         public void SetRequestHeader(string name, string value)
         {
             _headers[name] = value;
-        }
-
-        public string GetRequestHeader(string name)
-        {
-            return _headers.TryGetValue(name, out string v) ? v : null;
-        }
-
-        public string GetResponseHeader(string name)
-        {
-            if (_job == null || !_job.done)
-                return null;
-            foreach (var h in _job.responseHeaders)
-            {
-                if (h.Key.Equals(name, StringComparison.OrdinalIgnoreCase))
-                    return h.Value;
-            }
-            return null;
         }
 
         /// <summary>Starts the request on the thread pool; it is done at the start of a later frame.</summary>
@@ -436,11 +340,6 @@ namespace UnityEngine.Networking
         public bool isDone
         {
             get { return _job != null && _job.done; }
-        }
-
-        public long responseCode
-        {
-            get { return isDone ? _job.code : 0; }
         }
 
         public Result result
@@ -477,11 +376,6 @@ namespace UnityEngine.Networking
                     default: return null;
                 }
             }
-        }
-
-        public float downloadProgress
-        {
-            get { return isDone ? 1f : 0f; }
         }
 
         public void Abort()

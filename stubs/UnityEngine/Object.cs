@@ -40,8 +40,6 @@ namespace UnityEngine
 
         public static bool operator !=(Object a, Object b) => !(a == b);
 
-        public static implicit operator bool(Object exists) => exists != null;
-
         public override bool Equals(object other) => other is Object o ? this == o : other == null && _destroyed;
 
         public override int GetHashCode() => RuntimeHelpers.GetHashCode(this);
@@ -91,15 +89,6 @@ namespace UnityEngine
             go.MoveToScene(SceneManagement.SceneManager.DontDestroyScene);
         }
 
-        public static T FindObjectOfType<T>() where T : Object
-        {
-            foreach (T found in Find<T>())
-            {
-                return found;
-            }
-            return null;
-        }
-
         public static T[] FindObjectsOfType<T>() where T : Object
         {
             return new List<T>(Find<T>()).ToArray();
@@ -125,27 +114,17 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original) where T : Object
         {
-            return StandIn.Prefabs.Copy(original, null, false, null);
+            return StandIn.Prefabs.Copy(original, null, null);
         }
 
         public static T Instantiate<T>(T original, Transform parent) where T : Object
         {
-            return StandIn.Prefabs.Copy(original, parent, false, null);
-        }
-
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
-        {
-            return StandIn.Prefabs.Copy(original, parent, worldPositionStays, null);
+            return StandIn.Prefabs.Copy(original, parent, null);
         }
 
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
-            return StandIn.Prefabs.Copy(original, null, false, (position, rotation));
-        }
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-        {
-            return StandIn.Prefabs.Copy(original, parent, false, (position, rotation));
+            return StandIn.Prefabs.Copy(original, null, (position, rotation));
         }
 
         // Called at the end of each frame: destroys what is due.

@@ -25,7 +25,6 @@ namespace UnityEngine
         public Vector3 normal { get; internal set; }
         public Collider thisCollider { get; internal set; }
         public Collider otherCollider { get; internal set; }
-        public float separation { get; internal set; }
     }
 
     public class Collision
@@ -42,24 +41,9 @@ namespace UnityEngine
             get { return rigidbody != null ? rigidbody.gameObject : collider.gameObject; }
         }
 
-        public Transform transform
-        {
-            get { return gameObject.transform; }
-        }
-
         public ContactPoint[] contacts
         {
             get { return (ContactPoint[])_contacts.Clone(); }
-        }
-
-        public int contactCount
-        {
-            get { return _contacts.Length; }
-        }
-
-        public ContactPoint GetContact(int index)
-        {
-            return _contacts[index];
         }
     }
 
@@ -73,11 +57,6 @@ namespace UnityEngine
         public Transform transform
         {
             get { return collider != null ? collider.transform : null; }
-        }
-
-        public Rigidbody rigidbody
-        {
-            get { return collider != null ? collider.attachedRigidbody : null; }
         }
     }
 
@@ -107,12 +86,6 @@ namespace UnityEngine
         {
             get { return transform.position; }
             set { transform.position = value; }
-        }
-
-        public Quaternion rotation
-        {
-            get { return transform.rotation; }
-            set { transform.rotation = value; }
         }
 
         /// <summary>A force is applied over the next physics step (Force and Acceleration) or at once as a velocity change.</summary>
@@ -236,7 +209,6 @@ namespace UnityEngine
     {
         public const int IgnoreRaycastLayer = 1 << 2;
         public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-        public const int AllLayers = ~0;
 
         const float ContactOffset = 0.01f;
 
@@ -267,12 +239,6 @@ namespace UnityEngine
             QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         {
             return Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask, queryTriggerInteraction);
-        }
-
-        public static bool Raycast(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers,
-            QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            return Raycast(ray.origin, ray.direction, out RaycastHit _, maxDistance, layerMask, queryTriggerInteraction);
         }
 
         /// <summary>The nearest collider the ray enters within maxDistance (a ray starting inside a collider does not hit it, as in Unity).</summary>

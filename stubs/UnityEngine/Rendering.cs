@@ -1,33 +1,8 @@
 // Stand-in of Unity's rendering types (Camera, renderers, meshes, materials, fonts, sprites, textures, sprite atlases) for running the game's scripts outside Unity.
-using System.Collections.Generic;
-
 namespace UnityEngine
 {
     public class Camera : Behaviour
     {
-        static readonly List<Camera> _all = new List<Camera>();
-
-        public float fieldOfView = 60f;
-
-        public Camera()
-        {
-            _all.Add(this);
-        }
-
-        /// <summary>The first enabled camera tagged "MainCamera", as Unity finds it.</summary>
-        public static Camera main
-        {
-            get
-            {
-                _all.RemoveAll(c => c == null);
-                foreach (Camera c in _all)
-                {
-                    if (c.isActiveAndEnabled && !c.gameObject.Dormant && c.gameObject.tag == "MainCamera")
-                        return c;
-                }
-                return null;
-            }
-        }
     }
 
     public class Shader : Object
@@ -51,42 +26,21 @@ namespace UnityEngine
             this.width = width;
             this.height = height;
         }
-
-        public static Texture2D whiteTexture
-        {
-            get { return new Texture2D(4, 4) { name = "UnityWhite" }; }
-        }
     }
 
     public class Material : Object
     {
         public Shader shader;
-        public Color color = Color.white;
-        public Texture mainTexture;
 
         public Material(Shader shader)
         {
             this.shader = shader;
             name = shader != null ? shader.name : string.Empty;
         }
-
-        public Material(Material source)
-        {
-            shader = source.shader;
-            color = source.color;
-            mainTexture = source.mainTexture;
-            name = source.name;
-        }
     }
 
     public class Font : Object
     {
-        public int fontSize = 14;
-
-        public Font()
-        {
-        }
-
         public Font(string name)
         {
             this.name = name;
@@ -129,11 +83,6 @@ namespace UnityEngine
             get { return (int[])_triangles.Clone(); }
             set { _triangles = value != null ? (int[])value.Clone() : new int[0]; }
         }
-
-        public int vertexCount
-        {
-            get { return _vertices.Length; }
-        }
     }
 
     public class MeshFilter : Component
@@ -171,45 +120,13 @@ namespace UnityEngine
     public class Renderer : Component
     {
         Material[] _materials = new Material[0];
-        bool _ownCopies;
 
         public bool enabled = true;
 
         public Material sharedMaterial
         {
             get { return _materials.Length > 0 ? _materials[0] : null; }
-            set { _materials = new[] { value }; _ownCopies = false; }
-        }
-
-        public Material[] sharedMaterials
-        {
-            get { return (Material[])_materials.Clone(); }
-            set { _materials = value != null ? (Material[])value.Clone() : new Material[0]; _ownCopies = false; }
-        }
-
-        /// <summary>Like Unity: reading makes this renderer its own copies of the shared materials.</summary>
-        public Material material
-        {
-            get { Instance(); return sharedMaterial; }
-            set { sharedMaterial = value; _ownCopies = true; }
-        }
-
-        public Material[] materials
-        {
-            get { Instance(); return sharedMaterials; }
-            set { sharedMaterials = value; _ownCopies = true; }
-        }
-
-        void Instance()
-        {
-            if (_ownCopies)
-                return;
-            for (int i = 0; i < _materials.Length; i++)
-            {
-                if (_materials[i] != null)
-                    _materials[i] = new Material(_materials[i]) { name = _materials[i].name + " (Instance)" };
-            }
-            _ownCopies = true;
+            set { _materials = new[] { value }; }
         }
     }
 
@@ -221,11 +138,8 @@ namespace UnityEngine
     {
         Vector3[] _positions = new Vector3[0];
 
-        public bool useWorldSpace = true;
         public float startWidth = 1f;
         public float endWidth = 1f;
-        public Color startColor = Color.white;
-        public Color endColor = Color.white;
 
         public float widthMultiplier
         {
@@ -248,33 +162,12 @@ namespace UnityEngine
             }
             _positions[index] = position;
         }
-
-        public Vector3 GetPosition(int index)
-        {
-            return index >= 0 && index < _positions.Length ? _positions[index] : Vector3.zero;
-        }
-
-        public void SetPositions(Vector3[] positions)
-        {
-            for (int i = 0; i < positions.Length && i < _positions.Length; i++)
-                _positions[i] = positions[i];
-        }
-
-        public int GetPositions(Vector3[] positions)
-        {
-            int n = Mathf.Min(positions.Length, _positions.Length);
-            System.Array.Copy(_positions, positions, n);
-            return n;
-        }
     }
 
     public class TextMesh : Component
     {
         public string text = string.Empty;
         public Font font;
-        public int fontSize;
-        public float characterSize = 1f;
-        public Color color = Color.white;
     }
 }
 
@@ -282,34 +175,10 @@ namespace UnityEngine.U2D
 {
     public class SpriteAtlas : Object
     {
-        readonly List<Sprite> _sprites = new List<Sprite>();
-
-        public SpriteAtlas()
-        {
-        }
-
-        /// <summary>An atlas packed with these sprites (Unity packs them in the editor).</summary>
-        public SpriteAtlas(params Sprite[] sprites)
-        {
-            _sprites.AddRange(sprites);
-        }
-
-        public int spriteCount
-        {
-            get { return _sprites.Count; }
-        }
-
-        /// <summary>The packed sprite of that name, or null, as Unity answers.</summary>
+        /// <summary>No sprites are packed here (the art is missing): null, as Unity answers for a name it does not hold.</summary>
         public Sprite GetSprite(string name)
         {
-            return _sprites.Find(s => s != null && s.name == name);
-        }
-
-        public int GetSprites(Sprite[] sprites)
-        {
-            int n = Mathf.Min(sprites.Length, _sprites.Count);
-            _sprites.CopyTo(0, sprites, 0, n);
-            return n;
+            return null;
         }
     }
 }

@@ -42,10 +42,6 @@ namespace UnityEngine.SceneManagement
 
         public GameObject[] GetRootGameObjects() => _data != null ? _data.Roots.ToArray() : new GameObject[0];
 
-        public static bool operator ==(Scene a, Scene b) => a._data == b._data;
-
-        public static bool operator !=(Scene a, Scene b) => a._data != b._data;
-
         public bool Equals(Scene other) => _data == other._data;
 
         public override bool Equals(object other) => other is Scene s && Equals(s);
@@ -59,7 +55,6 @@ namespace UnityEngine.SceneManagement
         {
             internal string Name;
             internal LoadSceneMode Mode;
-            internal bool Unload;
             internal AsyncOperation Operation;
         }
 
@@ -72,8 +67,6 @@ namespace UnityEngine.SceneManagement
         public static int sceneCount => Loaded.Count;
 
         public static Scene GetSceneAt(int index) => new Scene(Loaded[index]);
-
-        public static Scene GetActiveScene() => new Scene(SceneForNewObject());
 
         public static Scene GetSceneByName(string name)
         {
@@ -109,17 +102,6 @@ namespace UnityEngine.SceneManagement
             }
             Unload(scene);
             return true;
-        }
-
-        public static AsyncOperation UnloadSceneAsync(string sceneName)
-        {
-            if (Find(sceneName) == null)
-            {
-                return null;
-            }
-            Request request = new Request { Name = sceneName, Unload = true, Operation = new AsyncOperation() };
-            _requests.Add(request);
-            return request.Operation;
         }
 
         private static bool Enqueue(Request request)
@@ -167,18 +149,7 @@ namespace UnityEngine.SceneManagement
                     _requests.Add(request);
                     continue;
                 }
-                if (request.Unload)
-                {
-                    SceneData scene = Find(request.Name);
-                    if (scene != null)
-                    {
-                        Unload(scene);
-                    }
-                }
-                else
-                {
-                    Load(request.Name, request.Mode);
-                }
+                Load(request.Name, request.Mode);
                 request.Operation?.Complete();
             }
         }

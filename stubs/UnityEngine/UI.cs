@@ -53,22 +53,7 @@ namespace UnityEngine
     [Serializable]
     public class RectOffset
     {
-        public int left;
-        public int right;
         public int top;
-        public int bottom;
-
-        public RectOffset()
-        {
-        }
-
-        public RectOffset(int left, int right, int top, int bottom)
-        {
-            this.left = left;
-            this.right = right;
-            this.top = top;
-            this.bottom = bottom;
-        }
     }
 }
 
@@ -96,7 +81,6 @@ namespace UnityEngine.UI
     {
         [SerializeField] protected string m_Text = string.Empty;
         [SerializeField] private Font m_Font;
-        [SerializeField] private int m_FontSize = 14;
 
         public virtual string text
         {
@@ -108,12 +92,6 @@ namespace UnityEngine.UI
         {
             get { return m_Font; }
             set { m_Font = value; }
-        }
-
-        public int fontSize
-        {
-            get { return m_FontSize; }
-            set { m_FontSize = value; }
         }
     }
 
@@ -176,15 +154,12 @@ namespace UnityEngine.UI
         public enum ContentType
         {
             Standard,
-            Autocorrected,
             IntegerNumber,
             DecimalNumber,
             Alphanumeric,
-            Name,
             EmailAddress,
             Password,
-            Pin,
-            Custom
+            Pin
         }
 
         [Serializable]
@@ -195,7 +170,6 @@ namespace UnityEngine.UI
 
         [SerializeField] protected string m_Text = string.Empty;
         [SerializeField] private ContentType m_ContentType = ContentType.Standard;
-        [SerializeField] private int m_CharacterLimit;
         [SerializeField] protected Text m_TextComponent;
         [SerializeField] protected Graphic m_Placeholder;
         [SerializeField] private OnChangeEvent m_OnValueChanged = new OnChangeEvent();
@@ -227,12 +201,6 @@ namespace UnityEngine.UI
             set { m_ContentType = value; }
         }
 
-        public int characterLimit
-        {
-            get { return m_CharacterLimit; }
-            set { m_CharacterLimit = Math.Max(0, value); }
-        }
-
         public Text textComponent
         {
             get { return m_TextComponent; }
@@ -245,7 +213,7 @@ namespace UnityEngine.UI
             set { m_Placeholder = value; UpdateLabel(); }
         }
 
-        /// <summary>Setting a different text validates it for the content type, cuts it to the limit, then fires onValueChanged.</summary>
+        /// <summary>Setting a different text validates it for the content type, then fires onValueChanged.</summary>
         public string text
         {
             get { return m_Text; }
@@ -257,9 +225,8 @@ namespace UnityEngine.UI
                     return;
                 }
                 value = value.Replace("\0", string.Empty).Replace("\n", string.Empty).Replace("\t", string.Empty);
-                int count = m_CharacterLimit > 0 ? Math.Min(m_CharacterLimit, value.Length) : value.Length;
                 string kept = string.Empty;
-                for (int i = 0; i < count; i++)
+                for (int i = 0; i < value.Length; i++)
                 {
                     if (Allows(kept, value[i]))
                     {
@@ -479,62 +446,13 @@ namespace UnityEngine.UI
 
     public class Slider : Selectable
     {
-        [Serializable]
-        public class SliderEvent : UnityEvent<float> { }
-
-        [SerializeField] private float m_MinValue;
-        [SerializeField] private float m_MaxValue = 1f;
-        [SerializeField] private bool m_WholeNumbers;
         [SerializeField] protected float m_Value;
-        [SerializeField] private SliderEvent m_OnValueChanged = new SliderEvent();
 
-        public SliderEvent onValueChanged
-        {
-            get { return m_OnValueChanged; }
-            set { m_OnValueChanged = value; }
-        }
-
-        public float minValue
-        {
-            get { return m_MinValue; }
-            set { m_MinValue = value; Set(m_Value, true); }
-        }
-
-        public float maxValue
-        {
-            get { return m_MaxValue; }
-            set { m_MaxValue = value; Set(m_Value, true); }
-        }
-
-        public bool wholeNumbers
-        {
-            get { return m_WholeNumbers; }
-            set { m_WholeNumbers = value; Set(m_Value, true); }
-        }
-
-        /// <summary>Clamped to minValue..maxValue (rounded for whole numbers); a change fires onValueChanged.</summary>
+        /// <summary>Clamped to 0..1.</summary>
         public virtual float value
         {
-            get { return m_WholeNumbers ? Mathf.Round(m_Value) : m_Value; }
-            set { Set(value, true); }
-        }
-
-        private void Set(float input, bool sendCallback)
-        {
-            float newValue = Mathf.Clamp(input, Mathf.Min(m_MinValue, m_MaxValue), Mathf.Max(m_MinValue, m_MaxValue));
-            if (m_WholeNumbers)
-            {
-                newValue = Mathf.Round(newValue);
-            }
-            if (m_Value == newValue)
-            {
-                return;
-            }
-            m_Value = newValue;
-            if (sendCallback)
-            {
-                m_OnValueChanged.Invoke(newValue);
-            }
+            get { return m_Value; }
+            set { m_Value = Mathf.Clamp01(value); }
         }
     }
 
@@ -543,7 +461,6 @@ namespace UnityEngine.UI
     {
         public enum MovementType
         {
-            Unrestricted,
             Elastic,
             Clamped
         }

@@ -80,13 +80,6 @@ namespace StandIn
             Guard(PlayerPrefs.Save);
         }
 
-        // The application gains or loses focus (a phone app sent to the background also pauses).
-        public static void Focus(bool hasFocus)
-        {
-            Send("OnApplicationFocus", hasFocus);
-            Send("OnApplicationPause", !hasFocus);
-        }
-
         internal static void QueueStart(MonoBehaviour behaviour)
         {
             if (!_startQueue.Contains(behaviour))

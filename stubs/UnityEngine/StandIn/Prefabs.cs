@@ -7,8 +7,6 @@ namespace StandIn
 {
     public static class Prefabs
     {
-        private static readonly Dictionary<string, GameObject> _registered = new Dictionary<string, GameObject>();
-
         // A template GameObject that is in no scene and gets no life cycle.
         public static GameObject Template(Func<GameObject> build)
         {
@@ -26,17 +24,9 @@ namespace StandIn
             return template;
         }
 
-        // What Resources.Load(path, typeof(GameObject)) finds.
-        public static void Register(string resourcesPath, GameObject template)
-        {
-            _registered[resourcesPath] = template;
-        }
-
-        internal static GameObject Registered(string path) => _registered.TryGetValue(path, out GameObject template) ? template : null;
-
         // Object.Instantiate: builds a new copy of the template that original (or its object) belongs to;
         // Awake/OnEnable run once the copy is named, placed and parented.
-        internal static T Copy<T>(T original, Transform parent, bool worldPositionStays, (Vector3 position, Quaternion rotation)? placement) where T : UnityEngine.Object
+        internal static T Copy<T>(T original, Transform parent, (Vector3 position, Quaternion rotation)? placement) where T : UnityEngine.Object
         {
             if (original == null)
             {
@@ -78,7 +68,7 @@ namespace StandIn
                 copy.name = source.name + "(Clone)";
                 if (parent != null)
                 {
-                    copy.transform.SetParent(parent, worldPositionStays);
+                    copy.transform.SetParent(parent, false);
                 }
                 if (placement.HasValue)
                 {

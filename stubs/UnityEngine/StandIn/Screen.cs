@@ -44,15 +44,6 @@ namespace StandIn
             return lines;
         }
 
-        public static void Print()
-        {
-            foreach (string line in Lines())
-            {
-                Console.WriteLine(line);
-            }
-            Console.Out.Flush();
-        }
-
         private static void Walk(Transform t, string path, bool faded, List<string> lines)
         {
             GameObject go = t.gameObject;
@@ -132,17 +123,6 @@ namespace StandIn
         }
 
         // ---- shared with the commands ----
-
-        /// <summary>Names from the root down, joined by '/'.</summary>
-        internal static string PathOf(Transform t)
-        {
-            string path = t.name;
-            for (Transform p = t.parent; p != null; p = p.parent)
-            {
-                path = p.name + "/" + path;
-            }
-            return path;
-        }
 
         /// <summary>Shown on the screen: active in the hierarchy, no scale 0, no CanvasGroup at alpha 0, no disabled Canvas above.</summary>
         internal static bool Visible(GameObject go)
