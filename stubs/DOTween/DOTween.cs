@@ -63,7 +63,7 @@ namespace DG.Tweening
             int n = 0;
             foreach (Tween t in active.ToArray())
             {
-                if (t.active && (target == null || Equals(t.target, target)))
+                if (t.active && Equals(t.target, target))
                 {
                     action(t);
                     n++;
