@@ -30,7 +30,9 @@ static class Build
     /// <summary>AddComponent, then the serialized fields as Unity's loader sets them: ("field", value) pairs.</summary>
     public static T Add<T>(GameObject go, params object[] fields) where T : Component
     {
-        var c = go.GetComponent<T>() ?? go.AddComponent<T>();
+        var c = go.GetComponent<T>();
+        if (c == null) // Unity's == sees a missing component, ?? does not
+            c = go.AddComponent<T>();
         Set(c, fields);
         return c;
     }

@@ -31,7 +31,9 @@ static class GameScene
     public static void Build()
     {
         // Scripts find the event system through EventSystem.current (SoccerKick asks it whether a touch is over the UI).
-        Parts.Add<EventSystem>(Parts.Go("EventSystem"));
+        var events = Parts.Go("EventSystem");
+        Parts.Add<EventSystem>(events);
+        Parts.Add<StandaloneInputModule>(events);
 
         var mainCamera = Parts.Go("Main Camera");
         mainCamera.tag = "MainCamera";
@@ -296,8 +298,9 @@ static class GameScene
         rt.sizeDelta = new Vector2(800f, 60f);
         Parts.Image(sliderGo.transform, "Background");
         var fillArea = Parts.Ui("Fill Area", sliderGo.transform);
-        Parts.Image(fillArea.transform, "Fill");
+        var fill = Parts.Image(fillArea.transform, "Fill");
         var slider = sliderGo.AddComponent<Slider>();
+        slider.fillRect = fill.rectTransform;
         slider.interactable = false;
         slider.value = 0.5f;
         return Parts.Add<PowerSliderControl>(go, "powerSlider", slider, "powerSliderSpeed", 3f);

@@ -16,7 +16,9 @@ static class LoginScene
     {
         Persistent();
 
-        Parts.Go("EventSystem").AddComponent<EventSystem>();
+        var events = Parts.Go("EventSystem");
+        events.AddComponent<EventSystem>();
+        events.AddComponent<StandaloneInputModule>();
 
         var canvas = Parts.Canvas("Canvas");
         var nav = Parts.Add<NavController>(canvas.gameObject);

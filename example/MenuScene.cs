@@ -50,6 +50,7 @@ static class MenuScene
 
         var events = Parts.Go("EventSystem");
         events.AddComponent<EventSystem>();
+        events.AddComponent<StandaloneInputModule>();
     }
 
     // ---- MainMenuPannel: the root panel ----
@@ -294,7 +295,8 @@ static class MenuScene
         {
             var model = Model(avator.transform, sit.ToString(), new Vector3(((int)sit - 2) * 2.5f, 0, 0));
             model.SetActive(false);
-            var ready = Model(model.transform, "Ready", new Vector3(0, 2.5f, 0));
+            var ready = Parts.Go("Ready", model.transform); // a TextMesh makes its own mesh: no MeshFilter beside it
+            ready.transform.localPosition = new Vector3(0, 2.5f, 0);
             ready.AddComponent<TextMesh>().text = "Ready";
             ready.SetActive(false);
             var name = Parts.Go("Name", model.transform);

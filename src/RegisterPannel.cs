@@ -33,7 +33,7 @@ public class RegisterPannel : NavPanel
     void ReisterClick()
     {
         string strRegex = "^([\\w-\\.]+)@((\\[[0-9]{1,3}" +
-"\\.[0-9]{1,3}\\.[0-9]{1,3}\\.)|(([\\w-]+\\.)+))([a-zA-Z]{2,4}" +
+"\\.[0-9]{1,3}\\.[0-9]{1,3}\\.)|(([\\w-]+\\.)+))([a-zA-Z]{2,}" +
 ")$";
         Regex re = new Regex(strRegex);
 

@@ -32,7 +32,7 @@ public class ResizeVertical : MonoBehaviour
         _contentHeight = GetComponent<RectTransform>().rect.height;
         if (Mathf.Sign(vertical.spacing) == -1)
         {
-            vertical.spacing = vertical.spacing * 2f - (ratio * _contentHeight);
+            vertical.spacing = -Mathf.Abs(ratio * _contentHeight);
         }
         else
         {

@@ -258,7 +258,7 @@ public class RoomCreatePannel : NavPanel
 
                 if (length > _db.RoomTypes[ROOMTYPE.C].max_coin.ToString().Length)
                 {
-                    value.Remove(0, _db.RoomTypes[ROOMTYPE.C].max_coin.ToString().Length - length);
+                    value = value.Remove(0, length - _db.RoomTypes[ROOMTYPE.C].max_coin.ToString().Length);
                 }
                 else
                 {
@@ -269,7 +269,7 @@ public class RoomCreatePannel : NavPanel
 
             try
             {
-                int number = int.Parse(value);
+                int number = (int)decimal.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
 
                 if (number < _db.RoomTypes[ROOMTYPE.C].min_coin)
                 {

@@ -54,6 +54,10 @@ public class LobbyTests
         game.Run("type PwdInput zzzz");
         Click(game, "ConfirmBtn", "Wrong Password");
         game.Run("click DialogBox/Close");
+        game.Run("click RoomCell(Clone)");
+        game.Run("type PwdInput abcd");
+        Has(Click(game, "ConfirmBtn", "ReadyBtn [Button] enabled"), "Info/" + Cell(roomP));
+        Click(game, "GameRoomPannel/NavBar/BackBtn", "CreateRoomBtn [Button] enabled");
         game.Run("click PwdDialog/Box/CloseBtn");
         Click(game, "ClearBtn", "RandomBtn [Button] enabled");
         game.WaitScreen(Cell(roomM2));

@@ -157,6 +157,7 @@ public class PartsTests
             pool = Ui("Pool", canvas);
             pool.gameObject.SetActive(false);
             foreach (var n in new[] { "A", "B", "C" }) Add<Panel>(Ui(n, pool));
+            pool.Find("B").gameObject.AddComponent<CanvasGroup>(); // B's own
             a = (RectTransform)pool.Find("A");
             list = Ui("List", a);
             list.gameObject.AddComponent<VerticalLayoutGroup>();
@@ -210,6 +211,33 @@ public class PartsTests
         nav.ClosePanel(); // nothing under the new root
         Run(0.5f);
         Assert.True(Shown("C") && Pooled("Root", "A"));
+
+        var own = P("B").GetComponent<CanvasGroup>();
+        nav.OpenPanel("B"); // its own group, faded out as B slid away before, fades in again
+        Run(0.5f);
+        Assert.True(Shown("B") && own.alpha == 1f);
+        nav.OpenPanel("A");
+        Run(0.5f);
+        nav.ClosePanel(); // B, faded out under A, fades in again
+        Run(0.5f);
+        Assert.True(Shown("B") && own.alpha == 1f);
+        nav.OpenPanel("Nope"); // no such panel: B stays and going back still works
+        Run(0.1f);
+        nav.ClosePanel();
+        Run(0.5f);
+        Assert.True(Shown("C") && Pooled("B"));
+
+        foreach (var n in new[] { "A", "B" }) { nav.OpenPanel(n); Run(0.5f); }
+        nav.ClosePanel(); // back twice at once: one panel after the other
+        nav.ClosePanel();
+        Run(1f);
+        Assert.True(Shown("C") && Pooled("A", "B") && !P("A").IsRaycastLocationValid(Vector2.zero, null));
+        foreach (var n in new[] { "A", "B" }) { nav.OpenPanel(n); Run(0.5f); }
+        nav.ResetRootPanel("Root"); // both panels above the old root close
+        Run(1f);
+        nav.ClosePanel();
+        Run(0.5f);
+        Assert.True(Shown("Root") && Pooled("A", "B", "C"));
     }
 
     [Fact] // job 16: a tab loads its scene additively and unloads the last; a persistent tab is only hidden
@@ -246,6 +274,11 @@ public class PartsTests
         tb.isOn = true;
         Run(0.5f);
         Assert.True(page[0].activeSelf && page[0] == S("TabB").GetRootGameObjects()[0] && !S("TabA").isLoaded);
+        ta.isOn = true; // and back again before the switch is done: only the last tab stays
+        Run(0.05f);
+        tb.isOn = true;
+        Run(0.5f);
+        Assert.True(page[0].activeSelf && !S("TabA").isLoaded);
     }
 
     class Rows : ITableViewDataSource
@@ -266,9 +299,9 @@ public class PartsTests
             var cell = StandIn.Prefabs.Template(() => Ui("Cell", null, 100).gameObject.AddComponent<Text>().gameObject);
             table = Add<TableView>(rt, "m_cellPrefab", cell.transform, "m_scrollContent", content);
             table.onRowItemIndexChanged.AddListener((i, go) => go.GetComponent<Text>().text = "" + i);
+            table.DataSource = new Rows { N = 3 }; // before its Start: the cells are filled once they are made
         });
         string Cells() => string.Join(",", Array.ConvertAll(content.GetComponentsInChildren<Text>(), t => t.name + "=" + t.text));
-        table.DataSource = new Rows { N = 3 };
         Run(0.2f);
         Assert.Equal("0=0,1=1,2=2", Cells());
         table.DataSource = new Rows { N = 8 };

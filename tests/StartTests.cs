@@ -91,6 +91,21 @@ public class StartTests
         game.WaitScreen("GameListPannel/Content/RoomList"); // shown once the socket's room list came
         foreach (var api in new[] { "user/info", "room/category", "wopay/account" })
             Assert.Contains("/api/" + api + "?:::{", game.Output());
+
+        using var down = new Server(); // gone after the version check: every login attempt says so
+        using var offline = new Game(down);
+        offline.WaitLine("/api/system/appOnline");
+        down.Dispose();
+        offline.Run("type LoginPannel/ID " + Id);
+        offline.Run("type LoginPannel/Password " + Pwd);
+        for (int i = 0; i < 2; i++)
+        {
+            int from = offline.Count;
+            offline.Run("click LoginPannel/Login");
+            offline.WaitLine("/api/user/login\\?.*:::", from); // asked again, not refused as still pending
+            offline.WaitScreen("Connection Failed");
+            Close(offline);
+        }
     }
 
     [Fact] // job 4: a saved valid token opens the menu at once; an expired one logs in again with the saved id and password

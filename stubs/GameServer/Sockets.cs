@@ -204,7 +204,6 @@ sealed class Sockets
             ["type"] = r.Type,
             ["is_close"] = r.Members.Count >= RoomMax,
             ["is_start"] = r.Started,
-            ["private_pw"] = r.Password,
             ["inRoomUserNow"] = r.Members.Count,
             ["inRoomUserMax"] = RoomMax,
             ["created_at"] = r.Created,

@@ -42,4 +42,9 @@ namespace UnityEngine.EventSystems
             return Input.PointerOverUI(pointerId);
         }
     }
+
+    /// <summary>The event system's input module; the player's commands stand for the pointer and keyboard that it reads.</summary>
+    public class StandaloneInputModule : UIBehaviour
+    {
+    }
 }

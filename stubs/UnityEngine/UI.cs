@@ -447,12 +447,28 @@ namespace UnityEngine.UI
     public class Slider : Selectable
     {
         [SerializeField] protected float m_Value;
+        [SerializeField] private RectTransform m_FillRect;
 
         /// <summary>Clamped to 0..1.</summary>
         public virtual float value
         {
             get { return m_Value; }
-            set { m_Value = Mathf.Clamp01(value); }
+            set { m_Value = Mathf.Clamp01(value); UpdateVisuals(); }
+        }
+
+        /// <summary>The fill, stretched from the left to the value as Unity's left-to-right slider does.</summary>
+        public RectTransform fillRect
+        {
+            get { return m_FillRect; }
+            set { m_FillRect = value; UpdateVisuals(); }
+        }
+
+        void UpdateVisuals()
+        {
+            if (m_FillRect == null)
+                return;
+            m_FillRect.anchorMin = Vector2.zero;
+            m_FillRect.anchorMax = new Vector2(m_Value, 1f);
         }
     }
 

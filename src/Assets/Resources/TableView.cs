@@ -156,6 +156,10 @@ public class TableView : MonoBehaviour
             m_headerEndPos = new Vector2(0,m_originPos.y - m_tableHeaderView.sizeDelta.y);
         }
 
+        // 資料來源在 Start 之前給的,現在才有 Cell 可填
+        if (m_dataSource != null)
+            Reload();
+
         isInit = true;
         m_requiresRefresh = true;
     }

@@ -29,6 +29,8 @@ public class CharacterState : MonoBehaviour
 
     public float KickAnimate(bool strong)
     {
+        if (_windUp != null)
+            StopCoroutine(_windUp);
         state = State.kick;
         _animator.speed = 1;
         if (strong)

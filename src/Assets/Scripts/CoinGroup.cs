@@ -7,9 +7,9 @@ public class CoinGroup : MonoBehaviour
         CoinTrigger[] coins = transform.GetComponentsInChildren<CoinTrigger>();
         foreach (CoinTrigger trigger in coins)
         {
-            if (!trigger.gameObject.activeSelf && trigger.Coin != null)
+            if (trigger.Coin != null && !trigger.Coin.activeSelf)
             {
-                trigger.gameObject.SetActive(true);
+                trigger.Coin.SetActive(true);
             }
         }
     }

@@ -638,6 +638,7 @@ public class GameManager : MonoBehaviour
             catch (Exception e)
             {
                 Debug.LogError(e.StackTrace);
+                SoccerKick.round = roundTmp;
                 if (SoccerKick.round >= 3)
                 {
                     return;

@@ -329,7 +329,8 @@ public class NavController : MonoBehaviour
             yield break;
 
 
-        yield return StartCoroutine(OnClosePanelImmediate());
+        while (m_History.Count >= 2)
+            yield return StartCoroutine(OnClosePanelImmediate());
         yield return StartCoroutine(OnOpenPanel(name, panelTitle, NavController.NavEffect.None, inputData));
 
         m_IsLock = true;
@@ -374,9 +375,12 @@ public class NavController : MonoBehaviour
     }
     protected IEnumerator OnClosePanel()
     {
+        yield return new WaitUntil(IsOk);
+
         //防止超界
         if (m_History.Count < 2)
             yield break;
+        m_IsLock = true;
 
         //everything here is the same with OnOpenPanel, except the animation.
         NavHistory h = m_History.Pop();
@@ -391,10 +395,6 @@ public class NavController : MonoBehaviour
         h2.close = false;
 
         currentPanel.OnPanelExit();
-
-
-        yield return new WaitUntil(IsOk);
-        m_IsLock = true;
 
         NavPanel lastPanel = h2.panel;
         RectTransform last_rt = lastPanel.rectTransform;
@@ -473,6 +473,10 @@ public class NavController : MonoBehaviour
             {
                 Destroy(canvasGroup);
             }
+            else if (canvasGroup != null)
+            {
+                canvasGroup.alpha = 1; // 自己的 CanvasGroup 淡出後還原,下次開啟才看得到
+            }
             if(!hasCanvasGroupLast && canvasGroupLast != null)
             {
                 Destroy(canvasGroupLast);
@@ -514,6 +518,10 @@ public class NavController : MonoBehaviour
         if (instance == null)
         {
             Debug.LogError(name + " is not exist.");
+            h.close = false;
+            lastPanel.OnPanelResume();
+            lastPanel.OnPanelDidResume();
+            m_IsLock = false;
             yield break;
         }
         NavPanel panel = instance.GetComponent<NavPanel>();
@@ -604,6 +612,10 @@ public class NavController : MonoBehaviour
             if(!hasCanvasGroupLast && canvasGroupLast != null)
             {
                 Destroy(canvasGroupLast);
+            }
+            else if (canvasGroupLast != null)
+            {
+                canvasGroupLast.alpha = 1; // 自己的 CanvasGroup 淡出後還原,返回時才看得到
             }
         }
         else

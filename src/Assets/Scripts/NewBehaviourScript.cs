@@ -12,7 +12,7 @@ public class NewBehaviourScript : MonoBehaviour
 
         foreach (Vector3 v in verticis)
         {
-            Instantiate(s, v, Quaternion.identity);
+            Instantiate(s, plane.transform.TransformPoint(v), Quaternion.identity);
         }
     }
 

@@ -18,7 +18,7 @@ public class RotateOperate : MonoBehaviour
     private void OnMouseDown()
     {
         _drag = true;
-        _originPos = Input.GetTouch(0).position;
+        _originPos = PointerPosition();
     }
 
     private void OnMouseUp()
@@ -29,8 +29,14 @@ public class RotateOperate : MonoBehaviour
 
     float GetDelta()
     {
-        Vector3 delta = Input.GetTouch(0).position - _originPos;
-        _originPos = Input.GetTouch(0).position;
+        Vector3 delta = PointerPosition() - _originPos;
+        _originPos = PointerPosition();
         return -delta.x;
+    }
+
+    // 沒有觸控時用滑鼠
+    Vector2 PointerPosition()
+    {
+        return Input.touchCount > 0 ? Input.GetTouch(0).position : (Vector2)Input.mousePosition;
     }
 }

@@ -126,7 +126,7 @@ public class SoccerKick : MonoBehaviour
     }
     private void ControlSoccerOrientation() //向下踢傾球
     {
-        if (!_kick && _stopSoccer)
+        if (!_kick || _stopSoccer)
         {
             return;
         }

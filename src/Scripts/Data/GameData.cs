@@ -50,9 +50,9 @@ public class GameData
             _RoundScore[1].Add(id, playerScore);
         }
         if (!_RoundScore[2].ContainsKey(id))
-            _RoundScore[2].Add(id, playerScore);
+            _RoundScore[2].Add(id, new PlayerScore() { id = id });
         if (!_RoundScore[3].ContainsKey(id))
-            _RoundScore[3].Add(id, playerScore);
+            _RoundScore[3].Add(id, new PlayerScore() { id = id });
     }
 
     public bool SetScore(int round, string id, float score) {

@@ -274,11 +274,11 @@ public class UserData : ScriptableObject
             return string.Empty;
         }
         _bytes = System.Text.Encoding.ASCII.GetBytes("KEY0" + SystemInfo.deviceUniqueIdentifier.Substring(0, 4));
-        DESCryptoServiceProvider des = new DESCryptoServiceProvider();
-        MemoryStream ms = new MemoryStream(Convert.FromBase64String(decrypt));
-        CryptoStream cs = new CryptoStream(ms, des.CreateDecryptor(_bytes, _bytes), CryptoStreamMode.Read);
-        StreamReader reader = new StreamReader(cs);
-        return reader.ReadToEnd();
+        using (DESCryptoServiceProvider des = new DESCryptoServiceProvider())
+        using (MemoryStream ms = new MemoryStream(Convert.FromBase64String(decrypt)))
+        using (CryptoStream cs = new CryptoStream(ms, des.CreateDecryptor(_bytes, _bytes), CryptoStreamMode.Read))
+        using (StreamReader reader = new StreamReader(cs))
+            return reader.ReadToEnd();
     }
 
     private string Encrypt(string encrypt)
@@ -288,15 +288,17 @@ public class UserData : ScriptableObject
             return string.Empty;
         }
         _bytes = System.Text.Encoding.ASCII.GetBytes("KEY0" + SystemInfo.deviceUniqueIdentifier.Substring(0, 4));
-        DESCryptoServiceProvider des = new DESCryptoServiceProvider();
-        MemoryStream ms = new MemoryStream();
-        CryptoStream cs = new CryptoStream(ms, des.CreateEncryptor(_bytes, _bytes), CryptoStreamMode.Write);
-        StreamWriter sw = new StreamWriter(cs);
-        sw.Write(encrypt);
-        sw.Flush();
-        cs.FlushFinalBlock();
-        sw.Flush();
-        return Convert.ToBase64String(ms.GetBuffer(), 0, (int)ms.Length);
+        using (DESCryptoServiceProvider des = new DESCryptoServiceProvider())
+        using (MemoryStream ms = new MemoryStream())
+        using (CryptoStream cs = new CryptoStream(ms, des.CreateEncryptor(_bytes, _bytes), CryptoStreamMode.Write))
+        using (StreamWriter sw = new StreamWriter(cs))
+        {
+            sw.Write(encrypt);
+            sw.Flush();
+            cs.FlushFinalBlock();
+            sw.Flush();
+            return Convert.ToBase64String(ms.GetBuffer(), 0, (int)ms.Length);
+        }
     }
 }
 [Serializable]

@@ -14,6 +14,7 @@ public static class APIManager
     private static System.Action<APICallBack> _actback_wallet;
     private static System.Action<APICallBack> _actback_roomCategory;
     private static List<System.Action> actions = new List<Action>();
+    private static List<System.Action> appOnlineActions = new List<Action>();
 
     #region 실제 API 시스템 처리
     /// <summary>
@@ -268,7 +269,7 @@ public static class APIManager
 			data = Device.Ios;
 		}
 		if (action != null)
-            actions.Add(action);
+            appOnlineActions.Add(action);
         if (_actback_system_appOnline == null)
             _actback_system_appOnline = AppOnlineAPIToDo;
         Call_SYSTEM_APPONLION_API(_actback_system_appOnline, data);
@@ -295,14 +296,15 @@ public static class APIManager
                 {
                     Definition.APP_ONLINE_STATE = Definition.AppOnlineState.Online;
                 }
-                if (actions.Count > 0)
+                if (appOnlineActions.Count > 0)
                 {
-                    foreach (System.Action action in actions)
+                    var queued = appOnlineActions.ToArray();
+                    appOnlineActions.Clear();
+                    foreach (System.Action action in queued)
                     {
                         if (action != null)
                             action();
                     }
-                    actions.Clear();
                 }
 
                 break;
@@ -368,13 +370,13 @@ public static class APIManager
                 WalletAPI();
                 if (actions.Count > 0)
                 {
-
-                    foreach (System.Action action in actions)
+                    var queued = actions.ToArray();
+                    actions.Clear();
+                    foreach (System.Action action in queued)
                     {
                         if (action != null)
                             action();
                     }
-                    actions.Clear();
                 }
 
                 break;

@@ -76,4 +76,10 @@ public class test : MonoBehaviour
         streamWriter.Flush();
         streamWriter.Close();
     }
+
+    private void OnDestroy()
+    {
+        if (streamWriter != null)
+            streamWriter.Close();
+    }
 }

@@ -22,7 +22,7 @@ public static class Definition
 
     public static AppOnlineState APP_ONLINE_STATE = AppOnlineState.Online;
 
-    public const string ForumURL = "http://forum.example/user/app-user/login?id={0}&token={1}";
+    public const string ForumURL = "https://forum.example/user/app-user/login?id={0}&token={1}";
 
     private static readonly string APIOfficial = System.Environment.GetEnvironmentVariable("API_URL") ?? "https://api.example/api/";
     private const string APIDemo = "http://api-demo.example/api/";

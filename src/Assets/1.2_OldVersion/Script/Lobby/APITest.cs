@@ -52,7 +52,8 @@ public class APITest : MonoBehaviour
         public void SetPwd(string id, string new_pwd)
         {
             var data = accounts.Where(item => item.id.Equals(id));
-            data.ToList()[0].pwd = new_pwd;
+            foreach (var account in data.ToList())
+                account.pwd = new_pwd;
         }
     }
 

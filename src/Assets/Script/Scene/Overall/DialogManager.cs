@@ -313,6 +313,7 @@ public class DialogManager : MonoBehaviour
 
     public void Close()
     {
+        _inputValueTmp = input.text;
         if (_action != null)
         {
             _action();
@@ -323,7 +324,6 @@ public class DialogManager : MonoBehaviour
         other.GetComponent<ButtonStyleController>().ChangeText(string.Empty);
         close.GetComponent<ButtonStyleController>().ChangeText(string.Empty);
         dialogText.text = dialogTitle.text = string.Empty;
-        _inputValueTmp = input.text;
         input.text = string.Empty;
         _dialog.DOPlayBackwards();
     }

@@ -99,6 +99,7 @@ public class GameListPannel : NavPanel
     private void OnDisable()
     {
         SocketManager.Off(SocketManager.ListenerEvent.roomlist, RoomList);
+        SocketManager.Off(SocketManager.ListenerEvent.searchroom, SearchRoom);
     }
 
     public override void OnPanelEnter(object inputData = null)
@@ -148,7 +149,7 @@ public class GameListPannel : NavPanel
 
         // 先秀舊有的
         if (_list.Cells.Count != 0)
-            _controller.GetRaws(_list.Cells, JoinRoom);
+            _controller.GetRaws(_list.Cells.Where(item => item.Type == _currentPrice && item.Type != Definition.ROOMTYPE.C).ToList(), JoinRoom);
     }
 
     private void Exit()
@@ -210,16 +211,7 @@ public class GameListPannel : NavPanel
         }
         else
         {
-            if (!property.Pwd.Equals(_pwdInput.text))
-            {
-                _pwdConfirm.interactable = false;
-                _pwdInput.text = string.Empty;
-
-                // 錯誤訊息
-                DialogManager.instance.ShowDialog(LanguageLean.Dialog.Login.id_pwd_wrong, LanguageLean.Button.Common.com_confirm);
-                return;
-            }
-
+            // 密碼由伺服器檢查,錯誤訊息見 GameManager.JoinRoomResult
             SocketManager.JoinRoom(CurrentProperty.RoomID, _pwdInput.text);
             ClosePwdDialog();
         }

@@ -5,7 +5,7 @@ using System.Linq;
 
 public class PoolClass:MonoBehaviour
 {
-    protected static bool _quitting = true;
+    protected static bool _quitting = false;
 	public SpawnPool pool;
 	public string poolName = string.Empty;
 
@@ -71,7 +71,7 @@ public class PoolClass:MonoBehaviour
     {
         if (!PoolManager.Pools.ContainsKey(poolName))
             return;
-        if (_current.gameObject != null && PoolManager.Pools[poolName].IsSpawned(_current))
+        if (_current != null && PoolManager.Pools[poolName].IsSpawned(_current))
         {
             _current.SetParent(pool.transform);
             PoolManager.Pools[poolName].Despawn(_current, pool.transform);

@@ -39,6 +39,8 @@ public class InGamePannel : NavPanel
 
     void Update()
     {
+        if (GameManager.instance == null)
+            return;
         if (GameManager.instance.SoccerKick.Kick || _timeout)
         {
             _reciprocalUI.text = string.Empty;

@@ -102,6 +102,7 @@ public class MainMenuPannel : NavPanel
         {
             GameManager.instance.PracticeOrNot = true;
             SceneLoader.instance.LoadSceneAsync(SceneLoader.Scenes.Game, true);
+            return;
         }
         APIManager.Call_ROOM_GET_TRAINING_COUNT_API(TraininfInfoAPIToDo);
     }

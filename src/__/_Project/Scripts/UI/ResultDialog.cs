@@ -233,7 +233,7 @@ public class ResultDialog : MonoBehaviour
             _resultGroup.interactable = _resultGroup.blocksRaycasts = false;
             while (_resultGroup.alpha < 0.5f)
             {
-                _resultGroup.alpha += Time.fixedDeltaTime;
+                _resultGroup.alpha += Time.deltaTime;
                 yield return null;
             }
         }
@@ -267,7 +267,7 @@ public class ResultDialog : MonoBehaviour
             _resultGroup.interactable = _resultGroup.blocksRaycasts = true;
             while (_resultGroup.alpha <= 0.99f)
             {
-                _resultGroup.alpha += Time.fixedDeltaTime;
+                _resultGroup.alpha += Time.deltaTime;
                 yield return null;
             }
             _resultGroup.alpha = 1;

@@ -137,7 +137,7 @@ public class ServerAPI : MonoBehaviour
                     }
                     else
                     {
-                        param += paramKey[i] + "="+paramValue[i];
+                        param += paramKey[i] + "="+Uri.EscapeDataString(paramValue[i]);
                         if (i != paramKey.Length - 1)
                             param += "&";
                     }
@@ -193,16 +193,16 @@ public class ServerAPI : MonoBehaviour
         JObject jObject;
         if (failed)
         {
-            www.Dispose();
             Debug.Log("-----------------------------" + www.url + ":::" + NETWORK_UNSTABABLE + "-----------------------------");
-            ResponseFirstDeal(NETWORK_UNSTABABLE, out message, out jObject, string.Empty);          
+            www.Dispose();
+            ResponseFirstDeal(NETWORK_UNSTABABLE, out message, out jObject, id);          
         }
         else
         {
             if (www.error != null)
             {
                 Debug.Log("-----------------------------" + www.url + ":::" + www.error + "-----------------------------");
-                ResponseFirstDeal(NETWORK_UNSTABABLE, out message, out jObject, string.Empty);
+                ResponseFirstDeal(NETWORK_UNSTABABLE, out message, out jObject, id);
             }
                 
             else
@@ -278,16 +278,16 @@ public class ServerAPI : MonoBehaviour
         JObject jObject;
         if (failed)
         {
-            www.Dispose();
             Debug.Log("-----------------------------" + www.url + ":::" + NETWORK_UNSTABABLE + "-----------------------------");
-            ResponseFirstDeal(NETWORK_UNSTABABLE, out message, out jObject, string.Empty);
+            www.Dispose();
+            ResponseFirstDeal(NETWORK_UNSTABABLE, out message, out jObject, id);
         }
         else
         {
             if (www.isNetworkError || www.isHttpError || www.error != null)
             {             
                 Debug.Log("-----------------------------" + www.url + ":::" + www.error + "-----------------------------");
-                ResponseFirstDeal(NETWORK_UNSTABABLE, out message, out jObject, string.Empty);
+                ResponseFirstDeal(NETWORK_UNSTABABLE, out message, out jObject, id);
             }
             else
             {
@@ -309,7 +309,10 @@ public class ServerAPI : MonoBehaviour
         message = string.Empty;
 
         if (!APIManager.NetWorkAvailable(www))
+        {
+            _temperary.Remove(id);
             return APIStatus.TimeOut;
+        }
 
         try
         {

@@ -50,8 +50,6 @@ public class NavTabGroup : MonoBehaviour
             OpenRootPage(_name, boo);
         }
 
-        yield return new WaitForSeconds(.1f);
-
         if (!string.IsNullOrEmpty(currentTab))
         {
             bool boo = cachetable.ContainsKey(currentTab);
@@ -59,6 +57,8 @@ public class NavTabGroup : MonoBehaviour
         }
 
         currentTab = _name;
+
+        yield return new WaitForSeconds(.1f);
 
         yield return new WaitForSeconds(.2f);
     }
