@@ -58,7 +58,6 @@ public class LobbyTests
         game.Run("type PwdInput abcd");
         Has(Click(game, "ConfirmBtn", "ReadyBtn [Button] enabled"), "Info/" + Cell(roomP));
         Click(game, "GameRoomPannel/NavBar/BackBtn", "CreateRoomBtn [Button] enabled");
-        game.Run("click PwdDialog/Box/CloseBtn");
         Click(game, "ClearBtn", "RandomBtn [Button] enabled");
         game.WaitScreen(Cell(roomM2));
         Has(Click(game, "RandomBtn", "ReadyBtn [Button] enabled"), "Info/" + Cell(roomM));
