@@ -87,7 +87,7 @@ public static class GameDataUtil {
     public static bool IsEmpty(this GameData gameData) {
         var empty = gameData._RoundScore[1].Count == 0 || gameData._RoundScore[2].Count == 0 || gameData._RoundScore[3].Count == 0;
         if (empty) {
-            gameData = new GameData();
+            gameData._RoundScore = new GameData()._RoundScore;
         }
         return empty;
     }
