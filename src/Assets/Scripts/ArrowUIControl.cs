@@ -76,13 +76,13 @@ public class ArrowUIControl : MonoBehaviour
         return result;
     }
 
-    float GetAngle(Vector3 dot)
+    float GetAngle(Vector3 forward)
     {
-        float X = dot.x;
-        float Z = dot.z;
-        float length = dot.magnitude;
-        float radin = X / length;
-        float angle = Mathf.Asin(radin);
+        float X = forward.x;
+        float Z = forward.z;
+        float length = forward.magnitude;
+        float sin = X / length;
+        float angle = Mathf.Asin(sin);
         float angle2 = angle * 57.29578f;
         return angle2;
     }

@@ -302,7 +302,7 @@ public class GameManager : MonoBehaviour
 
     public void CheckPlayer(JArray users)
     {
-        List<PlayerData> tmp = new List<PlayerData>();
+        List<PlayerData> players = new List<PlayerData>();
         int count = 0;
         foreach (JObject player in users)
         {
@@ -327,14 +327,14 @@ public class GameManager : MonoBehaviour
                     .SetHost(host == 1);
             }
 
-            tmp.Add(playerdata);
+            players.Add(playerdata);
             ++count;
         }
         foreach (PlayerSit sit in Enum.GetValues(typeof(PlayerSit)))
         {
-            if (tmp.Count - 1 >= (int)sit)
+            if (players.Count - 1 >= (int)sit)
             {
-                GameRoomPannel.SetPlayerCell(sit, tmp[(int)sit]);
+                GameRoomPannel.SetPlayerCell(sit, players[(int)sit]);
             }
             else
             {
@@ -342,15 +342,15 @@ public class GameManager : MonoBehaviour
             }
         }
 
-        CountDownAndCheckStart(count, tmp);
+        CountDownAndCheckStart(count, players);
     }
 
-    private void CountDownAndCheckStart(int count, List<PlayerData> tmp)
+    private void CountDownAndCheckStart(int count, List<PlayerData> players)
     {
         bool goStart = true;
-        foreach (PlayerData t in tmp)
+        foreach (PlayerData player in players)
         {
-            if (!t.Ready && !t.Host)
+            if (!player.Ready && !player.Host)
             {
                 goStart = false;
             }
@@ -375,9 +375,9 @@ public class GameManager : MonoBehaviour
         foreach (JObject angle in angles)
         {
             string codeTmp = NewTonJsonUtil.TryValue<string>(angle, "code");
-            float powerValueTmp = NewTonJsonUtil.TryValue<float>(angle, "angle");
+            float angleValueTmp = NewTonJsonUtil.TryValue<float>(angle, "angle");
 
-            InGameData.AssignAngle(powerValueTmp, codeTmp);
+            InGameData.AssignAngle(angleValueTmp, codeTmp);
         }
     }
     #region Socket Event

@@ -89,7 +89,7 @@ public class ShopItemProperty
         }
     }
 
-    public ItemType T_ype
+    public ItemType Type
     {
         get
         {
@@ -143,7 +143,7 @@ public class OwnedItemProperty
 
     public OwnedItemProperty(ShopItemProperty item) {
         Id = item.ID;
-        Type = item.T_ype;
+        Type = item.Type;
         Equip = false;
     }
     public string Id

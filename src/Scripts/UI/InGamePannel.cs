@@ -108,8 +108,8 @@ public class InGamePannel : NavPanel
 
     void ReciprocalBounce()
     {
-        RectTransform angle = _reciprocalUI.GetComponent<RectTransform>();
-        angle.DOPause();
+        RectTransform reciprocalRect = _reciprocalUI.GetComponent<RectTransform>();
+        reciprocalRect.DOPause();
         _reciprocalUI.GetComponent<RectTransform>().DOScale(0.2f, 0.2f).SetRelative().SetEase(Ease.OutBounce).SetLoops(2, LoopType.Yoyo);
     }
 }

@@ -310,28 +310,28 @@ public static class Definition
 
     public static readonly string SocketURL = SocketOfficial;
 
-    public static void CallAPI(API aPI, string[] paramValue,System.Action<APICallBack> action)
+    public static void CallAPI(API api, string[] paramValue,System.Action<APICallBack> action)
     {
         DialogManager.instance.ShowLoading();
-        ServerAPI.instanse.ToDos.Add(aPI.ID, action);
-        ServerAPI.instanse.Remote(aPI.URL, aPI.ParamsKey.ToArray(), paramValue, aPI.ID, aPI.Method);
+        ServerAPI.instanse.ToDos.Add(api.ID, action);
+        ServerAPI.instanse.Remote(api.URL, api.ParamsKey.ToArray(), paramValue, api.ID, api.Method);
     }
 
-    public static void CallAPI(API aPI, System.Action<APICallBack> action)
+    public static void CallAPI(API api, System.Action<APICallBack> action)
     {
-        ServerAPI.instanse.ToDos.Add(aPI.ID, action);
-        ServerAPI.instanse.Remote(aPI.URL, null, null, aPI.ID, aPI.Method);
+        ServerAPI.instanse.ToDos.Add(api.ID, action);
+        ServerAPI.instanse.Remote(api.URL, null, null, api.ID, api.Method);
     }
 
-    public static void CallAPI(API aPI)
+    public static void CallAPI(API api)
     {
-        ServerAPI.instanse.ToDos.Add(aPI.ID, null);
-        ServerAPI.instanse.Remote(aPI.URL, null, null, aPI.ID, aPI.Method);
+        ServerAPI.instanse.ToDos.Add(api.ID, null);
+        ServerAPI.instanse.Remote(api.URL, null, null, api.ID, api.Method);
     }
 
-    public static void StopAPI(API aPI)
+    public static void StopAPI(API api)
     {
-        ServerAPI.instanse.StopAPI(aPI.ID);
+        ServerAPI.instanse.StopAPI(api.ID);
     }
 }
 

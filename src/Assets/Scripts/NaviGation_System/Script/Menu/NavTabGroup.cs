@@ -46,14 +46,14 @@ public class NavTabGroup : MonoBehaviour
 
         if (!string.IsNullOrEmpty(_name))
         {
-            bool boo = cachetable.ContainsKey(_name);
-            OpenRootPage(_name, boo);
+            bool persistence = cachetable.ContainsKey(_name);
+            OpenRootPage(_name, persistence);
         }
 
         if (!string.IsNullOrEmpty(currentTab))
         {
-            bool boo = cachetable.ContainsKey(currentTab);
-            CloseRootPage(currentTab, boo);
+            bool persistence = cachetable.ContainsKey(currentTab);
+            CloseRootPage(currentTab, persistence);
         }
 
         currentTab = _name;
@@ -77,11 +77,11 @@ public class NavTabGroup : MonoBehaviour
             //It still keeps objects in memory. Just enable.
             var list = s.GetRootGameObjects();
 
-            foreach (GameObject action in list)
+            foreach (GameObject root in list)
             {
-                if (action.name.IndexOf(excapePrefix) != 0)
+                if (root.name.IndexOf(excapePrefix) != 0)
                 {
-                    action.SetActive(true);
+                    root.SetActive(true);
                 }
             }
         }
@@ -108,11 +108,11 @@ public class NavTabGroup : MonoBehaviour
 
                 var list = s.GetRootGameObjects();
 
-                foreach (GameObject action in list)
+                foreach (GameObject root in list)
                 {
-                    if (action.name.IndexOf(excapePrefix) != 0)
+                    if (root.name.IndexOf(excapePrefix) != 0)
                     {
-                        action.SetActive(false);
+                        root.SetActive(false);
                     }
                 }
             }

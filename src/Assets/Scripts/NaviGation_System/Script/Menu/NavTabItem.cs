@@ -14,9 +14,9 @@ public class NavTabItem : MonoBehaviour {
         myToggle = GetComponent<Toggle>();
     }
 
-    void OnSceneChanged(bool boo)
+    void OnSceneChanged(bool isOn)
     {
-        if(boo){
+        if(isOn){
             group.ShowTab(view, persistence);
         }
     }
