@@ -286,7 +286,7 @@ public static class APIManager
         {
             case APIStatus.Success:
                 float server_version = NewTonJsonUtil.TryValue<float>(www.Data, "appOnline");
-                float device_version = float.Parse("1.0", System.Globalization.CultureInfo.InvariantCulture);
+                float device_version = float.Parse(Definition.VERSION_CODE, System.Globalization.CultureInfo.InvariantCulture);
 
                 if (device_version < server_version) // 서버의 버젼이 더 높을 때
                 {
@@ -473,7 +473,7 @@ public static class APIManager
 	// 게임 내 화면 dialog
 	public static bool NetWorkAvailable(object www)
 	{
-		if (www.ToString().Equals("NetworkUnstabable"))
+		if (www.ToString().Equals(ServerAPI.NETWORK_UNSTABABLE))
 		{
 			DialogManager.instance.ShowDialog(LanguageLean.Dialog.Common.com_internet_fail, LanguageLean.Button.Common.com_confirm);
 			return false;

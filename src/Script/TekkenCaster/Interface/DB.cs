@@ -25,9 +25,8 @@ public class DB : MonoBehaviour
 
     public static FL GetFL()
     {
-        LanguageLean.Language el_temp = (LanguageLean.Language)Enum.Parse(typeof(LanguageLean.Language), Lean.Localization.LeanLocalization.CurrentLanguage);
-        FL temp = (_fl as FontLanguage).fLDictionary[el_temp];
-        return temp;
+        LanguageLean.Language language = (LanguageLean.Language)Enum.Parse(typeof(LanguageLean.Language), Lean.Localization.LeanLocalization.CurrentLanguage);
+        return (_fl as FontLanguage).fLDictionary[language];
     }
 
     public static void SignOut()
