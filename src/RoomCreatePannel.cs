@@ -317,7 +317,7 @@ public class RoomCreatePannel : NavPanel
                 Debug.LogError(ex.StackTrace);
             }
 
-            Boolean isZero = (value == 0) ? true : false;
+            Boolean isZero = value == 0;
 
             _createBtn.interactable = !_betInput.text.Equals(string.Empty) &&
                 _pwdInput.text.Length >= 4 && !isZero;

@@ -256,7 +256,6 @@ public class TableView : MonoBehaviour
 
     private int GetUpdateCount(int count)
     {
-        int tempcount = count;
         int m_rowsCount = this.m_rowsCount;
 
         if (m_rowsCount < 1)
@@ -264,12 +263,12 @@ public class TableView : MonoBehaviour
             return -1;
         }
 
-        if (tempcount < 0 || tempcount >= m_rowsCount)
+        if (count < 0 || count >= m_rowsCount)
         {
             return -1;
         }
 
-        return tempcount;
+        return count;
     }
 
     void UpdatePosition()

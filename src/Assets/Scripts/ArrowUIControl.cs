@@ -83,8 +83,7 @@ public class ArrowUIControl : MonoBehaviour
         float length = forward.magnitude;
         float sin = X / length;
         float angle = Mathf.Asin(sin);
-        float angle2 = angle * Mathf.Rad2Deg;
-        return angle2;
+        return angle * Mathf.Rad2Deg;
     }
 
     [System.Serializable]

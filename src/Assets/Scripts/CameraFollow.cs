@@ -26,7 +26,7 @@ public class CameraFollow : MonoBehaviour
         _soccer = GameManager.instance.SoccerKick.Soccer.gameObject;
         GameManager.instance.SoccerKick.GetComponent<SoccerKick>().cameraRetry += Retry;
         GameManager.instance.SoccerKick.GetComponent<SoccerKick>().KickClickAction += FolowStart;
-        _distanse = new Vector3(transform.position.x, transform.position.y, transform.position.z) - _soccer.transform.position;
+        _distanse = transform.position - _soccer.transform.position;
         _originPos = transform.position;
         _originQua = transform.rotation;
         _deltaY = _distanse.y;

@@ -589,8 +589,7 @@ public class GameManager : MonoBehaviour
         {
             return;
         }
-        int finish = 0;
-        finish = NewTonJsonUtil.TryValue<int>(iOEvent.data, "round_finish");
+        int finish = NewTonJsonUtil.TryValue<int>(iOEvent.data, "round_finish");
         bool wait = false;
         JArray users = NewTonJsonUtil.TryValue<JArray>(iOEvent.data, "roomUser");
         foreach (JObject user in users)
@@ -622,8 +621,7 @@ public class GameManager : MonoBehaviour
         }
         else
         {
-            int roundTmp = 1;
-            roundTmp = NewTonJsonUtil.TryValue<int>(iOEvent.data, "round");
+            int roundTmp = NewTonJsonUtil.TryValue<int>(iOEvent.data, "round");
             try
             {
                 SoccerKick.round = roundTmp;

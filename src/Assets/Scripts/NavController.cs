@@ -267,7 +267,7 @@ public class NavController : MonoBehaviour
             GameObject loadedPrefab = preloadPanelPrefabs.Where(v => v.name == name).SingleOrDefault();
             if (loadedPrefab != null)
             {
-                return (GameObject)Instantiate(loadedPrefab);
+                return Instantiate(loadedPrefab);
             }
         }        
 

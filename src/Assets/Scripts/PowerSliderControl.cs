@@ -119,8 +119,7 @@ public class PowerSliderControl : MonoBehaviour
 
         public float GetPower()
         {
-            float range = Random.Range(power - GameManager.InGameData.powerInterval, power);
-            return range;
+            return Random.Range(power - GameManager.InGameData.powerInterval, power);
         }
     }
 }

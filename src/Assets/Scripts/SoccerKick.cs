@@ -200,7 +200,7 @@ public class SoccerKick : MonoBehaviour
             _socRig.velocity -= new Vector3(dragDt.x, 0f, dragDt.z);
 
             Vector3 angularDt = _socRig.angularVelocity * Time.fixedDeltaTime * 0.4f;
-            _socRig.angularVelocity -= new Vector3(angularDt.x, angularDt.y, angularDt.z);
+            _socRig.angularVelocity -= angularDt;
 
             if (Mathf.Abs(currVelicity.magnitude) < stopVelociry)
             {

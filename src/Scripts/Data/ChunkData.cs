@@ -100,8 +100,7 @@ public class ChunkData : MonoBehaviour
         { return; }
         var rightwall = transform.Find("wall right");
         var leftwall = transform.Find("wall left");
-        var num = Mathf.Abs((float)(leftwall.localPosition.x - rightwall.localPosition.x));
-        GameManager.instance.DropX = num;
+        GameManager.instance.DropX = Mathf.Abs(leftwall.localPosition.x - rightwall.localPosition.x);
     }
     void SetMaxY() {
         if (GameManager.InGameData.maxDistanceY != 0)

@@ -79,8 +79,7 @@ public class GameData
         return winner;
     }
     public bool IsWinner() {
-        var b = GetWinner().Equals(DB.GetData().ID);
-        return b;
+        return GetWinner().Equals(DB.GetData().ID);
     }
 }
 public static class GameDataUtil {

@@ -67,8 +67,7 @@ public class UserData : ScriptableObject
         set
         {
 
-            var encrypt = value;
-            _Password = Encrypt(encrypt);
+            _Password = Encrypt(value);
         }
     }
 
@@ -81,8 +80,7 @@ public class UserData : ScriptableObject
 
         set
         {
-            var encrypt = value;
-            _Token = Encrypt(encrypt);
+            _Token = Encrypt(value);
         }
     }
 
@@ -366,8 +364,7 @@ public class Wallet
     }
     public override string ToString()
     {
-        var s = string.Format("\nEmail:{0} Account:{1} Coin:{2} Bonus:{3}", WalletEmail, WalletAccount, Coin, Bonus);
-        return s;
+        return string.Format("\nEmail:{0} Account:{1} Coin:{2} Bonus:{3}", WalletEmail, WalletAccount, Coin, Bonus);
     }
 }
 [Serializable]

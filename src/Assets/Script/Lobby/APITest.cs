@@ -375,11 +375,11 @@ public class APITest : MonoBehaviour
             
             var targetKey = www.Data.ContainsKey("orderData") ? "orderData" : www.Data.ContainsKey("cancelOrderData") ? "cancelOrderData" : string.Empty;
 
-            ((JToken)www.Data).Value<JObject>(targetKey).Remove("expired_at");
-            ((JToken)www.Data).Value<JObject>(targetKey).Remove("created_at");
+            www.Data.Value<JObject>(targetKey).Remove("expired_at");
+            www.Data.Value<JObject>(targetKey).Remove("created_at");
         }
 
-        if (((Newtonsoft.Json.Linq.JToken)www.Data).ToString().Contains("token"))
+        if (www.Data.ToString().Contains("token"))
         {
             token = NewTonJsonUtil.TryValue<string>( NewTonJsonUtil.TryValue<JObject>(www.Data,"user"),"token" );
 			DB.GetData().Token = token;
@@ -408,8 +408,8 @@ public class APITest : MonoBehaviour
 			}
         }
 
-        if (((Newtonsoft.Json.Linq.JToken)www.Data).ToString().Contains("equipments")
-            && !((Newtonsoft.Json.Linq.JToken)www.Data).ToString().Contains("user_equipments")
+        if (www.Data.ToString().Contains("equipments")
+            && !www.Data.ToString().Contains("user_equipments")
             )
         {
             equipList.Clear();

@@ -361,10 +361,10 @@ public static class APIManager
         {
             case APIStatus.Success:
                 JObject data = NewTonJsonUtil.TryValue<JObject>(www.Data, "user");
-                DB.GetData().ID = NewTonJsonUtil.TryValue<string>(data, "name"); ;
+                DB.GetData().ID = NewTonJsonUtil.TryValue<string>(data, "name");
                 DB.GetData().Token = NewTonJsonUtil.TryValue<string>(data, "token");
                 JObject expire = NewTonJsonUtil.TryValue<JObject>(data, "token_expire");
-                DB.GetData().TokenExpire = NewTonJsonUtil.TryValue<string>(expire, "date"); ;
+                DB.GetData().TokenExpire = NewTonJsonUtil.TryValue<string>(expire, "date");
                 ProfileAPI();
                 RoomCategoryAPI();
                 WalletAPI();

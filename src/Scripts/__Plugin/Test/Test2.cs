@@ -26,7 +26,7 @@ public class Test2 : MonoBehaviour
     {
         _coinText.text = string.Empty + i;
 
-        _totalCoin = (float)i;
+        _totalCoin = i;
 
         _audioCountLength = AudioManager.instanse.GetLength(UI.score_count);
 

@@ -330,7 +330,7 @@ public class GameRoomPannel : NavPanel
 
     private IEnumerator AvatorRollIE()
     {
-        yield return new WaitUntil(() => AvaterRollDetect() == true);
+        yield return new WaitUntil(AvaterRollDetect);
         _avatorRoll = null;
     }
 
